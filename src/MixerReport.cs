@@ -37,11 +37,8 @@ namespace VALMEBEX.LiveSwitch {
 			}
 		}
 
-		/// <summary>
-		/// Unlike the other Info types, this does not call the base first, so base keys are not
-		/// read back here.
-		/// </summary>
 		protected override void DeserializeProperties(string key, string valueJson) {
+			base.DeserializeProperties(key, valueJson);
 			switch (key) {
 				case "disabled":
 					this.Disabled = JsonSerializer.DeserializeBoolean(valueJson);

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+namespace VALMEBEX.LiveSwitch {
+	/// <summary>
+	/// Snapshot of a connection: its audio, video and data streams.
+	/// </summary>
+	public class ConnectionStats : BaseStats {
+		public MediaStreamStats[] AudioStreams { get; internal set; }
+
+		public MediaStreamStats[] VideoStreams { get; internal set; }
+
+		public DataStreamStats DataStream { get; internal set; }
+
+		public string ToJson() {
+			return ToJson(this);
+		}
+
+		public static string ToJson(ConnectionStats connection) {
+			return JsonSerializer.SerializeObject(connection, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
+		}
+
+		public static ConnectionStats FromJson(string connectionJson) {
+			return JsonSerializer.DeserializeObject(connectionJson, () => new ConnectionStats(), (obj, key, valueJson) => obj.DeserializeProperties(key, valueJson));
+		}
+
+		protected override void SerializeProperties(Dictionary<string, string> jsonObject) {
+			base.SerializeProperties(jsonObject);
+			if (AudioStreams != null) {
+				jsonObject["audioStreams"] = MediaStreamStats.ToJsonArray(AudioStreams);
+			}
+			if (VideoStreams != null) {
+				jsonObject["videoStreams"] = MediaStreamStats.ToJsonArray(VideoStreams);
+			}
+			if (DataStream != null) {
+				jsonObject["dataStream"] = DataStreamStats.ToJson(DataStream);
+			}
+		}
+
+		protected override void DeserializeProperties(string key, string valueJson) {
+			base.DeserializeProperties(key, valueJson);
+			switch (key) {
+				case "audioStreams":
+					AudioStreams = MediaStreamStats.FromJsonArray(valueJson);
+					break;
+				case "videoStreams":
+					VideoStreams = MediaStreamStats.FromJsonArray(valueJson);
+					break;
+				case "dataStream":
+					DataStream = DataStreamStats.FromJson(valueJson);
+					break;
+			}
+		}
+	}
+}
