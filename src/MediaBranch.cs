@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using VALMEBEX.LiveSwitch.Drawing;
-
 namespace VALMEBEX.LiveSwitch {
     /// <summary>
     /// A branch is an element that holds several tracks side by side. It sits at the end of a
@@ -70,7 +68,7 @@ namespace VALMEBEX.LiveSwitch {
         public bool Disabled {
             get {
                 var active = false;
-                var tracks = ActiveTracks;
+                var tracks = Tracks;
                 if (tracks != null && tracks.Length > 0) {
                     active = true;
                     for (var i = 0; i < tracks.Length; i++) {

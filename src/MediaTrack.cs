@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using VALMEBEX.LiveSwitch.Drawing;
-
 namespace VALMEBEX.LiveSwitch {
 
     /// <summary>

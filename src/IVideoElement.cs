@@ -1,0 +1,8 @@
+namespace VALMEBEX.LiveSwitch {
+
+    /// <summary>
+    /// An element of a video pipeline.
+    /// </summary>
+    public interface IVideoElement : IMediaElement {
+    }
+}
