@@ -46,6 +46,14 @@ namespace VALMEBEX.LiveSwitch {
         }
 
         /// <summary>
+        /// Lets a decoder read and add to its media section of a local or remote description; the
+        /// base has nothing to do and no error.
+        /// </summary>
+        protected virtual Error DoProcessSdpMediaDescription(Sdp.MediaDescription mediaDescription, bool isOffer, bool isLocalDescription) {
+            return null;
+        }
+
+        /// <summary>
         /// Silence of at least the given milliseconds in the output format, from the pool (the
         /// caller frees it). Whole samples are rounded up, so the buffer never reads as shorter.
         /// </summary>
