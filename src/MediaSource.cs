@@ -56,5 +56,19 @@ namespace VALMEBEX.LiveSwitch {
             promise.Resolve(null);
             return promise;
         }
+
+        // Starts capturing; a device source starts here, the base has nothing to start.
+        public virtual Future<object> Start() {
+            var promise = new Promise<object>();
+            promise.Resolve(null);
+            return promise;
+        }
+
+        // Stops capturing; a device source stops here.
+        public virtual Future<object> Stop() {
+            var promise = new Promise<object>();
+            promise.Resolve(null);
+            return promise;
+        }
     }
 }

@@ -13,5 +13,26 @@ namespace VALMEBEX.LiveSwitch {
             Id = id;
             Name = name;
         }
+
+        public static string ToJson(SinkOutput output) {
+            return JsonSerializer.SerializeObject(output, (value, jsonObject) => {
+                jsonObject["id"] = JsonSerializer.SerializeString(value.Id);
+                jsonObject["name"] = JsonSerializer.SerializeString(value.Name);
+            });
+        }
+
+        public static SinkOutput FromJson(string json) {
+            return JsonSerializer.DeserializeObject(json, () => new SinkOutput(null, null), (value, key, valueJson) => {
+                if (key == "id") {
+                    value.Id = JsonSerializer.DeserializeString(valueJson);
+                } else if (key == "name") {
+                    value.Name = JsonSerializer.DeserializeString(valueJson);
+                }
+            });
+        }
+
+        public static string ToJsonArray(SinkOutput[] outputs) {
+            return JsonSerializer.SerializeObjectArray(outputs, ToJson);
+        }
     }
 }

@@ -30,10 +30,10 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             };
         }
         public static T[] CastJavascriptArray<T>(object array) {
-            var count = (int)array.GetType().InvokeMember("length", BindingFlags.Instance | BindingFlags.GetProperty, null, array, new object[] { });
+            var count = (int)array.GetType().InvokeMember("length", BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty, null, array, new object[] { });
             var result = new T[count];
             for (var i = 0; i < count; i++) {
-                result[i] = (T)array.GetType().InvokeMember(i.ToString(), BindingFlags.Instance | BindingFlags.GetProperty, null, array, new object[] { });
+                result[i] = (T)array.GetType().InvokeMember(i.ToString(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.GetProperty, null, array, new object[] { });
             }
             return result;
         }
