@@ -2,9 +2,11 @@ using System.Collections.Generic;
 
 namespace VALMEBEX.LiveSwitch {
 	/// <summary>
-	/// Snapshot of a connection: its audio, video and data streams.
+	/// Snapshot of a connection: its transports and its audio, video and data streams.
 	/// </summary>
 	public class ConnectionStats : BaseStats {
+		public TransportStats[] Transports { get; internal set; }
+
 		public MediaStreamStats[] AudioStreams { get; internal set; }
 
 		public MediaStreamStats[] VideoStreams { get; internal set; }
@@ -25,6 +27,9 @@ namespace VALMEBEX.LiveSwitch {
 
 		protected override void SerializeProperties(Dictionary<string, string> jsonObject) {
 			base.SerializeProperties(jsonObject);
+			if (Transports != null) {
+				jsonObject["transports"] = JsonSerializer.SerializeObjectArray(Transports, TransportStats.ToJson);
+			}
 			if (AudioStreams != null) {
 				jsonObject["audioStreams"] = MediaStreamStats.ToJsonArray(AudioStreams);
 			}
@@ -39,6 +44,10 @@ namespace VALMEBEX.LiveSwitch {
 		protected override void DeserializeProperties(string key, string valueJson) {
 			base.DeserializeProperties(key, valueJson);
 			switch (key) {
+				case "transports":
+					var transports = JsonSerializer.DeserializeObjectArray(valueJson, TransportStats.FromJson);
+					Transports = transports == null ? null : transports.ToArray();
+					break;
 				case "audioStreams":
 					AudioStreams = MediaStreamStats.FromJsonArray(valueJson);
 					break;

@@ -18,6 +18,10 @@ namespace VALMEBEX.LiveSwitch {
 
 		public bool Deactivated { get; set; }
 
+		public string ToJson() {
+			return ToJson(this);
+		}
+
 		public static string ToJson(EncodingInfo encodingInfo) {
 			return JsonSerializer.SerializeObject(encodingInfo, (info, jsonObject) => {
 				if (info.RtpStreamId != null) {

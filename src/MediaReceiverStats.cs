@@ -3,6 +3,10 @@ namespace VALMEBEX.LiveSwitch {
 	/// Snapshot of one media receiver of a stream.
 	/// </summary>
 	public class MediaReceiverStats : MediaComponentStats, IEquivalent<MediaReceiverStats> {
+		public long PacketsReceived { get; internal set; }
+
+		public long BytesReceived { get; internal set; }
+
 		public string ToJson() {
 			return ToJson(this);
 		}
@@ -24,8 +28,23 @@ namespace VALMEBEX.LiveSwitch {
 			return receivers == null ? null : receivers.ToArray();
 		}
 
+		protected override void SerializeProperties(System.Collections.Generic.Dictionary<string, string> jsonObject) {
+			base.SerializeProperties(jsonObject);
+			jsonObject["packetsReceived"] = JsonSerializer.SerializeLong(PacketsReceived);
+			jsonObject["bytesReceived"] = JsonSerializer.SerializeLong(BytesReceived);
+		}
+
+		protected override void DeserializeProperties(string key, string valueJson) {
+			base.DeserializeProperties(key, valueJson);
+			if (key == "packetsReceived") {
+				PacketsReceived = JsonSerializer.DeserializeLong(valueJson).Value;
+			} else if (key == "bytesReceived") {
+				BytesReceived = JsonSerializer.DeserializeLong(valueJson).Value;
+			}
+		}
+
 		public bool IsEquivalent(MediaReceiverStats instance) {
-			return IsEquivalentComponent(instance);
+			return IsEquivalentComponent(instance) && instance.PacketsReceived == PacketsReceived && instance.BytesReceived == BytesReceived;
 		}
 	}
 }

@@ -3,6 +3,10 @@ namespace VALMEBEX.LiveSwitch {
 	/// Snapshot of one media sender of a stream.
 	/// </summary>
 	public class MediaSenderStats : MediaComponentStats, IEquivalent<MediaSenderStats> {
+		public long PacketsSent { get; internal set; }
+
+		public long BytesSent { get; internal set; }
+
 		public string ToJson() {
 			return ToJson(this);
 		}
@@ -24,8 +28,23 @@ namespace VALMEBEX.LiveSwitch {
 			return senders == null ? null : senders.ToArray();
 		}
 
+		protected override void SerializeProperties(System.Collections.Generic.Dictionary<string, string> jsonObject) {
+			base.SerializeProperties(jsonObject);
+			jsonObject["packetsSent"] = JsonSerializer.SerializeLong(PacketsSent);
+			jsonObject["bytesSent"] = JsonSerializer.SerializeLong(BytesSent);
+		}
+
+		protected override void DeserializeProperties(string key, string valueJson) {
+			base.DeserializeProperties(key, valueJson);
+			if (key == "packetsSent") {
+				PacketsSent = JsonSerializer.DeserializeLong(valueJson).Value;
+			} else if (key == "bytesSent") {
+				BytesSent = JsonSerializer.DeserializeLong(valueJson).Value;
+			}
+		}
+
 		public bool IsEquivalent(MediaSenderStats instance) {
-			return IsEquivalentComponent(instance);
+			return IsEquivalentComponent(instance) && instance.PacketsSent == PacketsSent && instance.BytesSent == BytesSent;
 		}
 	}
 }

@@ -15,6 +15,10 @@ namespace VALMEBEX.LiveSwitch.Dtmf {
 			Duration = duration;
 		}
 
+		public string ToJson() {
+			return ToJson(this);
+		}
+
 		public static string ToJson(Tone tone) {
 			return JsonSerializer.SerializeObject(tone, (obj, jsonObject) => {
 				if (obj.Value != null) {

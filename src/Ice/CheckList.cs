@@ -199,7 +199,7 @@ namespace VALMEBEX.LiveSwitch.Ice
 							return false;
 						}
 					}
-					return false;
+					return true;
 				}
 			}
 		}

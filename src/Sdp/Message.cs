@@ -28,6 +28,14 @@ namespace VALMEBEX.LiveSwitch.Sdp {
 			get { return _MediaDescriptions.ToArray(); }
 		}
 
+		public void AddSessionAttribute(Attribute attribute) {
+			_SessionAttributes.Add(attribute);
+		}
+
+		public void AddMediaDescription(MediaDescription mediaDescription) {
+			_MediaDescriptions.Add(mediaDescription);
+		}
+
 		/// <summary>
 		/// Removes every session-level attribute of the type.
 		/// </summary>

@@ -18,6 +18,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			public readonly ConcurrentQueue<object> Calls = new ConcurrentQueue<object>();
 			public void Invoke() { Calls.Enqueue(null); }
 			public void Invoke(object arg) { Calls.Enqueue(arg); }
+			public void Invoke(object a, object b, object c) { Calls.Enqueue(new[] { a, b, c }); }
 		}
 
 		// A page's promise: the plug-in calls resolve or reject.
