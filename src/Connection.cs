@@ -459,23 +459,31 @@ namespace VALMEBEX.LiveSwitch {
 			});
 		}
 
+		/// <summary>
+		/// What arrives is taken once connecting: the other side may have its answered check, and
+		/// send, a moment before this side has.
+		/// </summary>
+		private bool Receiving {
+			get { return _State == ConnectionState.Connecting || _State == ConnectionState.Connected; }
+		}
+
 		private void ReceiveRtp(int index, DataBuffer packet) {
 			var stream = index < _Streams.Length ? _Streams[index] as MediaStream : null;
-			if (stream != null && _State == ConnectionState.Connected) {
+			if (stream != null && Receiving) {
 				stream.Receive(packet);
 			}
 		}
 
 		private void ReceiveData(int index, string label, DataMessage message) {
 			var stream = index < _Streams.Length ? _Streams[index] as DataStream : null;
-			if (stream != null && _State == ConnectionState.Connected) {
+			if (stream != null && Receiving) {
 				stream.Receive(label, message);
 			}
 		}
 
 		private void ReceiveControl(int index, string messageJson) {
 			var stream = index < _Streams.Length ? _Streams[index] as MediaStream : null;
-			if (stream != null && _State == ConnectionState.Connected) {
+			if (stream != null && Receiving) {
 				stream.ReceiveControl(Message.FromJson(messageJson));
 			}
 		}

@@ -105,7 +105,13 @@ namespace VALMEBEX.LiveSwitch.Tests {
 	public class ConnectedPeers : IDisposable {
 		public readonly PluginPeer A = new PluginPeer(), B = new PluginPeer();
 
+		// A sends as soon as it is connected, which may be a moment before B is.
 		public ConnectedPeers() {
+			A.Connection.Connection.OnStateChange += c => {
+				if (c.State == ConnectionState.Connected) {
+					A.Channel.Channel.PrepareAndSendMessage("first", new Promise<object>());
+				}
+			};
 			PluginPeer.Connect(A, B);
 		}
 
@@ -145,7 +151,9 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.True(sent.Done.Wait(1000));
 			B.Channel.PrepareAndSendBytes(Convert.ToBase64String(new byte[] { 1, 2, 3 }), new JsPromise());
 			PluginPeer.Until(() => B.Received.Calls.Count > 0 && A.Received.Calls.Count > 0);
-			Assert.Equal(new object[] { "hello", A.Connection.GetId(), false }, (object[])B.Received.Calls.First());
+			PluginPeer.Until(() => B.Received.Calls.Count == 2);
+			Assert.Equal(new object[] { "first", A.Connection.GetId(), false }, (object[])B.Received.Calls.First());
+			Assert.Equal(new object[] { "hello", A.Connection.GetId(), false }, (object[])B.Received.Calls.Last());
 			Assert.Equal(new object[] { "AQID", B.Connection.GetId(), true }, (object[])A.Received.Calls.First());
 		}
 

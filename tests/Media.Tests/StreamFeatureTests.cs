@@ -72,7 +72,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			var first = A.Connection.Connection;
 			ConnectionStats before = null, after = null;
 			first.GetStats().Then(s => before = s, e => { });
-			PluginPeer.Until(() => { first.GetStats().Then(s => after = s, e => { }); return after.VideoStreams[0].Sender.Track.FramesSent > before.VideoStreams[0].Sender.Track.FramesSent; });
+			PluginPeer.Until(() => { first.GetStats().Then(s => after = s, e => { }); return after.VideoStreams[0].Sender.Track.FramesSent > before.VideoStreams[0].Sender.Track.FramesSent && after.Transports[0].BytesSent > before.Transports[0].BytesSent; });
 			var a = Stats(A);
 			var b = Stats(B);
 			Assert.True((long)a["videoStreams"][0]["senders"][0]["packetsSent"] > 0);
