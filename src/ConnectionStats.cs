@@ -21,10 +21,6 @@ namespace VALMEBEX.LiveSwitch {
 			return JsonSerializer.SerializeObject(connection, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
 		}
 
-		public static ConnectionStats FromJson(string connectionJson) {
-			return JsonSerializer.DeserializeObject(connectionJson, () => new ConnectionStats(), (obj, key, valueJson) => obj.DeserializeProperties(key, valueJson));
-		}
-
 		protected override void SerializeProperties(Dictionary<string, string> jsonObject) {
 			base.SerializeProperties(jsonObject);
 			if (Transports != null) {
@@ -38,25 +34,6 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			if (DataStream != null) {
 				jsonObject["dataStream"] = DataStreamStats.ToJson(DataStream);
-			}
-		}
-
-		protected override void DeserializeProperties(string key, string valueJson) {
-			base.DeserializeProperties(key, valueJson);
-			switch (key) {
-				case "transports":
-					var transports = JsonSerializer.DeserializeObjectArray(valueJson, TransportStats.FromJson);
-					Transports = transports == null ? null : transports.ToArray();
-					break;
-				case "audioStreams":
-					AudioStreams = MediaStreamStats.FromJsonArray(valueJson);
-					break;
-				case "videoStreams":
-					VideoStreams = MediaStreamStats.FromJsonArray(valueJson);
-					break;
-				case "dataStream":
-					DataStream = DataStreamStats.FromJson(valueJson);
-					break;
 			}
 		}
 	}

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace VALMEBEX.LiveSwitch {
 	/// <summary>
-	/// A process-wide store of byte arrays, kept by length, seen through one tracer per owning type.
-	/// A tracer counts the buffers its owner took and has not freed yet.
+	/// A process-wide store of byte arrays, kept by length; every owner type takes from the same
+	/// store.
 	/// </summary>
 	public class DataBufferPool : IDataBufferPool {
 		/// <summary>
@@ -14,34 +13,15 @@ namespace VALMEBEX.LiveSwitch {
 		private const int _MaxKeptPerLength = 32;
 		private static readonly object _Lock = new object();
 		private static readonly Dictionary<int, Stack<byte[]>> _Kept = new Dictionary<int, Stack<byte[]>>();
-		private static readonly Dictionary<Type, DataBufferPool> _Tracers = new Dictionary<Type, DataBufferPool>();
-
-		private int _Outstanding;
+		private static readonly DataBufferPool _Pool = new DataBufferPool();
 
 		private DataBufferPool() { }
 
 		/// <summary>
-		/// The same tracer for every call with the same type.
+		/// The pool as the owner type takes from it.
 		/// </summary>
 		public static IDataBufferPool GetTracer(Type owner) {
-			if (owner == null) {
-				throw new ArgumentNullException("owner");
-			}
-			lock (_Lock) {
-				DataBufferPool tracer;
-				if (!_Tracers.TryGetValue(owner, out tracer)) {
-					tracer = new DataBufferPool();
-					_Tracers[owner] = tracer;
-				}
-				return tracer;
-			}
-		}
-
-		/// <summary>
-		/// Buffers taken through this tracer and not freed yet.
-		/// </summary>
-		public int Outstanding {
-			get { return Volatile.Read(ref _Outstanding); }
+			return _Pool;
 		}
 
 		public DataBuffer Take(int length) {
@@ -65,12 +45,10 @@ namespace VALMEBEX.LiveSwitch {
 			else if (clear) {
 				Array.Clear(data, 0, length);
 			}
-			Interlocked.Increment(ref _Outstanding);
 			return new DataBuffer(data, 0, length, littleEndian, this);
 		}
 
 		internal void Return(byte[] data) {
-			Interlocked.Decrement(ref _Outstanding);
 			lock (_Lock) {
 				Stack<byte[]> kept;
 				if (!_Kept.TryGetValue(data.Length, out kept)) {

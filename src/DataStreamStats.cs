@@ -13,16 +13,8 @@ namespace VALMEBEX.LiveSwitch {
 
 		public long BytesReceived { get; internal set; }
 
-		public string ToJson() {
-			return ToJson(this);
-		}
-
 		public static string ToJson(DataStreamStats dataStream) {
 			return JsonSerializer.SerializeObject(dataStream, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
-		}
-
-		public static DataStreamStats FromJson(string dataStreamJson) {
-			return JsonSerializer.DeserializeObject(dataStreamJson, () => new DataStreamStats(), (obj, key, valueJson) => obj.DeserializeProperties(key, valueJson));
 		}
 
 		protected override void SerializeProperties(Dictionary<string, string> jsonObject) {
@@ -31,24 +23,6 @@ namespace VALMEBEX.LiveSwitch {
 			jsonObject["bytesSent"] = JsonSerializer.SerializeLong(BytesSent);
 			jsonObject["messagesReceived"] = JsonSerializer.SerializeLong(MessagesReceived);
 			jsonObject["bytesReceived"] = JsonSerializer.SerializeLong(BytesReceived);
-		}
-
-		protected override void DeserializeProperties(string key, string valueJson) {
-			base.DeserializeProperties(key, valueJson);
-			switch (key) {
-				case "messagesSent":
-					MessagesSent = JsonSerializer.DeserializeLong(valueJson).Value;
-					break;
-				case "bytesSent":
-					BytesSent = JsonSerializer.DeserializeLong(valueJson).Value;
-					break;
-				case "messagesReceived":
-					MessagesReceived = JsonSerializer.DeserializeLong(valueJson).Value;
-					break;
-				case "bytesReceived":
-					BytesReceived = JsonSerializer.DeserializeLong(valueJson).Value;
-					break;
-			}
 		}
 	}
 }

@@ -7,10 +7,6 @@ namespace VALMEBEX.LiveSwitch {
 
 		public long BytesReceived { get; internal set; }
 
-		public string ToJson() {
-			return ToJson(this);
-		}
-
 		public static string ToJson(MediaReceiverStats receiver) {
 			return JsonSerializer.SerializeObject(receiver, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
 		}

@@ -7,10 +7,6 @@ namespace VALMEBEX.LiveSwitch {
 
 		public long BytesSent { get; internal set; }
 
-		public string ToJson() {
-			return ToJson(this);
-		}
-
 		public static string ToJson(MediaSenderStats sender) {
 			return JsonSerializer.SerializeObject(sender, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
 		}

@@ -4,7 +4,7 @@ namespace VALMEBEX.LiveSwitch {
 	/// <summary>
 	/// The fixed RTP header of RFC 3550 section 5.1, version 2, with up to 15 CSRCs. Padding and
 	/// header extensions are not supported: they are written as 0, and a header with the
-	/// extension bit reads as null.
+	/// padding or the extension bit reads as null.
 	/// </summary>
 	public class RtpPacketHeader {
 		private long[] _ContributingSources = new long[0];
@@ -66,7 +66,7 @@ namespace VALMEBEX.LiveSwitch {
 
 		/// <summary>
 		/// Reads the header at offset; null if the buffer is too short, the version is not 2 or
-		/// the extension bit is set.
+		/// the padding or extension bit is set.
 		/// </summary>
 		public static RtpPacketHeader ReadFrom(DataBuffer buffer, int offset) {
 			if (offset < 0 || buffer.Length - offset < 12) {
@@ -74,7 +74,7 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			var first = buffer.Read8(offset);
 			var csrcCount = first & 0x0F;
-			if ((first >> 6) != 2 || (first & 0x10) != 0 || buffer.Length - offset < 12 + 4 * csrcCount) {
+			if ((first >> 6) != 2 || (first & 0x30) != 0 || buffer.Length - offset < 12 + 4 * csrcCount) {
 				return null;
 			}
 			var second = buffer.Read8(offset + 1);

@@ -12,10 +12,6 @@ namespace VALMEBEX.LiveSwitch {
 
 		public TransportStats RtcpTransport { get; internal set; }
 
-		public string ToJson() {
-			return ToJson(this);
-		}
-
 		public static string ToJson(TransportStats transport) {
 			return JsonSerializer.SerializeObject(transport, (obj, jsonObject) => obj.SerializeProperties(jsonObject));
 		}
