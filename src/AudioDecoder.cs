@@ -26,7 +26,12 @@ namespace VALMEBEX.LiveSwitch {
         public bool DisablePlc { get; set; }
 
         // The timestamp difference is taken as 32 bits, so it survives the RTP timestamp wrapping.
+        // Only frames with a buffer of this decoder's format count: a stream hands every decoder
+        // of a track each frame, whatever its codec.
         public override void ProcessFrame(AudioFrame frame) {
+            if (frame.GetBuffer(InputFormat) == null) {
+                return;
+            }
             var clockRate = InputFormat.ClockRate;
             if (_NextTimestamp != -1) {
                 var gap = (int)(frame.Timestamp - _NextTimestamp);

@@ -14,6 +14,7 @@ namespace VALMEBEX.LiveSwitch {
 		private long _ReceivingEventTimestamp = -1;
 		private Dtmf.Tone _ReceivingTone;
 		private const string ToneValues = "0123456789*#ABCD";
+		private readonly object _ToneLock = new object();
 
 		public AudioStream(AudioTrack localTrack, AudioTrack remoteTrack) : base(StreamType.Audio) {
 			_Element = new Element(this);
@@ -100,18 +101,21 @@ namespace VALMEBEX.LiveSwitch {
 		}
 
 		/// <summary>
-		/// Sends the tones one after another, in the background; false when telephone events were
-		/// not agreed on or the stream is not connected.
+		/// Sends the tones one after another, in the background, after any tones sent before; false
+		/// when telephone events were not agreed on, the stream is not connected, or a value is not a
+		/// DTMF digit.
 		/// </summary>
 		public bool InsertDtmfTones(Dtmf.Tone[] dtmfTones) {
 			var payloadType = EventPayloadType;
-			if (payloadType < 0 || State != StreamState.Connected) {
+			if (payloadType < 0 || State != StreamState.Connected || dtmfTones.Any(t => t.Value == null || t.Value.Length != 1 || ToneValues.IndexOf(t.Value) < 0)) {
 				return false;
 			}
 			new Thread(() => {
-				foreach (var tone in dtmfTones) {
-					SendTone(payloadType, tone);
-					Thread.Sleep(50);
+				lock (_ToneLock) {
+					foreach (var tone in dtmfTones) {
+						SendTone(payloadType, tone);
+						Thread.Sleep(50);
+					}
 				}
 			}) { IsBackground = true }.Start();
 			return true;

@@ -206,7 +206,7 @@ namespace VALMEBEX.LiveSwitch {
 				return Rejected<SessionDescription>("The connection is " + _State + ".");
 			}
 			var isOffer = type == SessionDescriptionType.Offer;
-			var message = Sdp.Message.Parse(string.Format("v=0\r\no=- {0} {1} IN IP4 {2}\r\ns=-\r\nt=0 0\r\n", Id.GetHashCode() & 0x7FFFFFFF, Interlocked.Increment(ref _SessionVersion), _Wire.IPAddress));
+			var message = Sdp.Message.Parse(string.Format("v=0\r\no=- {0} {1} IN IP4 {2}\r\ns=-\r\nc=IN IP4 {2}\r\nt=0 0\r\n", Id.GetHashCode() & 0x7FFFFFFF, Interlocked.Increment(ref _SessionVersion), _Wire.IPAddress));
 			if (BundlePolicy != BundlePolicy.Disabled) {
 				message.AddSessionAttribute(new Sdp.GenericAttribute("group", "BUNDLE " + string.Join(" ", _Streams.Select(s => s.MediaDescriptionId))));
 			}
@@ -284,9 +284,11 @@ namespace VALMEBEX.LiveSwitch {
 		/// </summary>
 		public Future<Candidate> AddRemoteCandidate(Candidate candidate) {
 			var pair = new CandidatePair(_LocalCandidate, candidate, IsControlling);
-			if (_CheckList.FindMatchingCandidatePair(pair) == null) {
-				_CheckList.AddToOrdinaryCheckList(pair);
-				Raise(() => OnRemoteCandidate?.Invoke(this, candidate));
+			lock (_Lock) {
+				if (_CheckList.FindMatchingCandidatePair(pair) == null) {
+					_CheckList.AddToOrdinaryCheckList(pair);
+					Raise(() => OnRemoteCandidate?.Invoke(this, candidate));
+				}
 			}
 			return Resolved(candidate);
 		}
@@ -302,7 +304,7 @@ namespace VALMEBEX.LiveSwitch {
 		private bool Close(bool tellRemote) {
 			CandidatePair pair;
 			lock (_Lock) {
-				if (_State == ConnectionState.Closed || _State == ConnectionState.Closing || _State == ConnectionState.Failed) {
+				if (_State == ConnectionState.Closed || _State == ConnectionState.Closing || _State == ConnectionState.Failing || _State == ConnectionState.Failed) {
 					return false;
 				}
 				pair = _SelectedPair;
@@ -313,6 +315,7 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			Stop(ConnectionState.Closed, StreamState.Closed, DataChannelState.Closed);
 			SetSignallingState(SignallingState.Closed);
+			Raise(_Events.Destroy);
 			return true;
 		}
 
@@ -335,8 +338,8 @@ namespace VALMEBEX.LiveSwitch {
 		}
 
 		/// <summary>
-		/// Every tick, while connected, the streams look for encodings turned off or on. While
-		/// connecting, one waiting pair goes in progress, and every pair in progress sends its check
+		/// Every tick, while connected, the streams look for encodings turned off or on. Once both
+		/// descriptions are set, one waiting pair goes in progress, and every pair in progress sends its check
 		/// again; after 50 unanswered checks a pair fails. The connection fails when every pair has
 		/// failed, or when it is not connected within Timeout.
 		/// </summary>
@@ -344,21 +347,23 @@ namespace VALMEBEX.LiveSwitch {
 			lock (_Lock) {
 				if (_State == ConnectionState.Connected) {
 					foreach (var stream in _Streams.OfType<MediaStream>()) {
-						stream.CheckEncodings();
+						Raise(stream.CheckEncodings);
 					}
 				}
 				if (_State != ConnectionState.Initializing && _State != ConnectionState.Connecting) {
 					return;
 				}
-				var waiting = _CheckList.GetWaitingCandidatePair();
-				if (waiting != null) {
-					waiting.State = CandidatePairState.InProgress;
-				}
-				foreach (var pair in _CheckList.CandidatePairs.Where(p => p.State == CandidatePairState.InProgress)) {
-					if (++pair.ChecksSent > 50) {
-						pair.State = CandidatePairState.Failed;
-					} else {
-						_Wire.SendCheck(pair.Remote.IPAddress, pair.Remote.Port, false, Id);
+				if (_State == ConnectionState.Connecting) {
+					var waiting = _CheckList.GetWaitingCandidatePair();
+					if (waiting != null) {
+						waiting.State = CandidatePairState.InProgress;
+					}
+					foreach (var pair in _CheckList.CandidatePairs.Where(p => p.State == CandidatePairState.InProgress)) {
+						if (++pair.ChecksSent > 50) {
+							pair.State = CandidatePairState.Failed;
+						} else {
+							_Wire.SendCheck(pair.Remote.IPAddress, pair.Remote.Port, false, Id);
+						}
 					}
 				}
 				var failed = _CheckList.CandidatePairs.Length > 0 && _CheckList.ConnectivityChecksCompletedAndNoneSucceeded;
@@ -386,6 +391,9 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			if (state == ConnectionState.Closed) {
 				SetIceConnectionState(IceConnectionState.Closed);
+			}
+			if (state == ConnectionState.Failed) {
+				Raise(_Events.Destroy);
 			}
 		}
 
@@ -419,13 +427,7 @@ namespace VALMEBEX.LiveSwitch {
 				}
 			}
 			if (connected) {
-				SetIceConnectionState(IceConnectionState.Connected);
-				lock (_Lock) {
-					foreach (var stream in _Streams.OfType<DataStream>()) {
-						Raise(() => stream.SetChannelStates(DataChannelState.Connected));
-					}
-					SetState(ConnectionState.Connected, StreamState.Connected);
-				}
+				Connected();
 			}
 		}
 
@@ -465,6 +467,19 @@ namespace VALMEBEX.LiveSwitch {
 		/// </summary>
 		private bool Receiving {
 			get { return _State == ConnectionState.Connecting || _State == ConnectionState.Connected; }
+		}
+
+		private void Connected() {
+			lock (_Lock) {
+				if (_State != ConnectionState.Connecting) {
+					return;
+				}
+				SetIceConnectionState(IceConnectionState.Connected);
+				foreach (var stream in _Streams.OfType<DataStream>()) {
+					Raise(() => stream.SetChannelStates(DataChannelState.Connected));
+				}
+				SetState(ConnectionState.Connected, StreamState.Connected);
+			}
 		}
 
 		private void ReceiveRtp(int index, DataBuffer packet) {
@@ -528,30 +543,36 @@ namespace VALMEBEX.LiveSwitch {
 		}
 
 		private void SetGatheringState(IceGatheringState state) {
-			_GatheringState = state;
-			Raise(() => {
-				_RaisedGatheringState = state;
-				OnGatheringStateChange?.Invoke(this);
-			});
-		}
-
-		private void SetIceConnectionState(IceConnectionState state) {
-			if (_IceConnectionState != state) {
-				_IceConnectionState = state;
+			lock (_Lock) {
+				_GatheringState = state;
 				Raise(() => {
-					_RaisedIceConnectionState = state;
-					OnIceConnectionStateChange?.Invoke(this);
+					_RaisedGatheringState = state;
+					OnGatheringStateChange?.Invoke(this);
 				});
 			}
 		}
 
+		private void SetIceConnectionState(IceConnectionState state) {
+			lock (_Lock) {
+				if (_IceConnectionState != state) {
+					_IceConnectionState = state;
+					Raise(() => {
+						_RaisedIceConnectionState = state;
+						OnIceConnectionStateChange?.Invoke(this);
+					});
+				}
+			}
+		}
+
 		private void SetSignallingState(SignallingState state) {
-			if (_SignallingState != state) {
-				_SignallingState = state;
-				Raise(() => {
-					_RaisedSignallingState = state;
-					OnSignallingStateChange?.Invoke(this);
-				});
+			lock (_Lock) {
+				if (_SignallingState != state) {
+					_SignallingState = state;
+					Raise(() => {
+						_RaisedSignallingState = state;
+						OnSignallingStateChange?.Invoke(this);
+					});
+				}
 			}
 		}
 

@@ -75,11 +75,16 @@ namespace VALMEBEX.LiveSwitch {
 		}
 
 		/// <summary>
-		/// Sent only while the channel is connected; the promise is rejected otherwise.
+		/// Sent only while the channel is connected, and only up to the largest message the other
+		/// side takes; the promise is rejected otherwise.
 		/// </summary>
 		private void Send(DataMessage message, Promise<object> promise) {
 			if (State != DataChannelState.Connected) {
 				promise.Reject(new Exception(string.Format("Data channel '{0}' is {1}, not connected.", Label, State)));
+				return;
+			}
+			if (message.Length > Stream.MaxRemoteMessageSize) {
+				promise.Reject(new Exception(string.Format("A message of {0} bytes is larger than the {1} bytes the other side takes.", message.Length, Stream.MaxRemoteMessageSize)));
 				return;
 			}
 			Stream.Send(Label, message);

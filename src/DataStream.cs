@@ -17,6 +17,19 @@ namespace VALMEBEX.LiveSwitch {
 
 		public DataChannel[] Channels { get; private set; }
 
+		/// <summary>
+		/// The largest message this side takes, as its section states: what one datagram of the
+		/// wire carries besides the message's label and sender.
+		/// </summary>
+		internal const int MaxMessageSize = 65000;
+
+		/// <summary>
+		/// The largest message the other side takes, from its section, and the wire carries.
+		/// </summary>
+		internal long MaxRemoteMessageSize {
+			get { return _Manager.MaxMessageSize > 0 ? Math.Min(_Manager.MaxMessageSize, MaxMessageSize) : MaxMessageSize; }
+		}
+
 		public override Error ChangeDirection(StreamDirection newDirection) {
 			if (newDirection != StreamDirection.SendReceive) {
 				return new Error(ErrorCode.StreamDirectionMismatch, new Exception(string.Format("Data streams only support SendReceive direction; {0} was asked for.", newDirection)));
@@ -27,7 +40,7 @@ namespace VALMEBEX.LiveSwitch {
 		internal override Sdp.MediaDescription CreateSdpMediaDescription(Sdp.Message sdpMessage, bool isOffer, DtlsParameters dtlsParameters) {
 			return _Manager.CreateSdpMediaDescription(new DataStreamMediaDescriptionRequirements {
 				SctpPort = 5000,
-				MaxMessageSize = 262144,
+				MaxMessageSize = MaxMessageSize,
 				DtlsParameters = dtlsParameters
 			}, sdpMessage, isOffer, false);
 		}

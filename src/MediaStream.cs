@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace VALMEBEX.LiveSwitch {
 	/// <summary>
@@ -49,7 +50,31 @@ namespace VALMEBEX.LiveSwitch {
 		/// </summary>
 		public int RemoteBandwidth { get; private set; } = -1;
 
-		public int MaxSendBitrate { get; set; }
+		private int _MaxSendBitrate;
+
+		/// <summary>
+		/// Caps what the local encoders send (kbps), as the other side's "b=AS" does; 0 sets no cap.
+		/// </summary>
+		public int MaxSendBitrate {
+			get { return _MaxSendBitrate; }
+			set {
+				_MaxSendBitrate = value;
+				ApplySendLimit();
+			}
+		}
+
+		/// <summary>
+		/// The lower of MaxSendBitrate and the other side's bandwidth, where set; 0 when neither is.
+		/// </summary>
+		internal int SendLimit {
+			get {
+				var limits = new[] { _MaxSendBitrate, RemoteBandwidth }.Where(l => l > 0).ToArray();
+				return limits.Length == 0 ? 0 : limits.Min();
+			}
+		}
+
+		internal virtual void ApplySendLimit() {
+		}
 
 		public int MaxReceiveBitrate { get; set; }
 
@@ -102,13 +127,23 @@ namespace VALMEBEX.LiveSwitch {
 
 		public SimulcastMode SimulcastMode { get; set; }
 
-		internal long PacketsSent { get; private set; }
+		private long _PacketsSent, _BytesSent, _PacketsReceived, _BytesReceived;
 
-		internal long BytesSent { get; private set; }
+		internal long PacketsSent {
+			get { return Interlocked.Read(ref _PacketsSent); }
+		}
 
-		internal long PacketsReceived { get; private set; }
+		internal long BytesSent {
+			get { return Interlocked.Read(ref _BytesSent); }
+		}
 
-		internal long BytesReceived { get; private set; }
+		internal long PacketsReceived {
+			get { return Interlocked.Read(ref _PacketsReceived); }
+		}
+
+		internal long BytesReceived {
+			get { return Interlocked.Read(ref _BytesReceived); }
+		}
 
 		/// <summary>
 		/// The local encoders, one encoding each.
@@ -154,7 +189,7 @@ namespace VALMEBEX.LiveSwitch {
 				MediaType = Type == StreamType.Audio ? "audio" : "video",
 				PayloadTypes = payloadTypes.ToArray(),
 				Formats = formats.ToArray(),
-				Direction = LocalDirection,
+				Direction = isOffer ? LocalDirection : Direction,
 				LocalMuted = InputMuted,
 				SynchronizationSource = LocalSynchronizationSource,
 				CanonicalName = Connection.CanonicalName,
@@ -165,8 +200,8 @@ namespace VALMEBEX.LiveSwitch {
 
 		/// <summary>
 		/// A remote section sets the remote direction, bandwidth, mute, SSRC, the agreed payload
-		/// types (the section's formats this side has an encoder or a decoder for) and the one it
-		/// sends (the first of them it has an encoder for).
+		/// types (the section's formats this side has an encoder or a decoder for, preferred ones
+		/// first) and the one it sends (the first of them it has an encoder for).
 		/// </summary>
 		internal override Error ProcessSdpMediaDescription(Sdp.Message sdpMessage, int index, bool isLocalDescription, bool isOffer) {
 			var error = _Manager.ProcessSdpMediaDescription(null, sdpMessage, index, isLocalDescription, false, isOffer);
@@ -177,6 +212,7 @@ namespace VALMEBEX.LiveSwitch {
 			RemoteMuted = _Manager.RemoteMuted;
 			var bandwidth = description.ToString().Split('\n').FirstOrDefault(l => l.StartsWith("b=AS:"));
 			RemoteBandwidth = bandwidth == null ? -1 : int.Parse(bandwidth.Substring(5).Trim());
+			ApplySendLimit();
 			var ssrc = description.MediaAttributes.OfType<Sdp.GenericAttribute>().FirstOrDefault(a => a.Name == "ssrc");
 			if (ssrc != null) {
 				var parts = ssrc.Value.Split(new[] { ' ' }, 2);
@@ -186,7 +222,7 @@ namespace VALMEBEX.LiveSwitch {
 			var receive = new Dictionary<int, FormatInfo>();
 			_SendFormat = null;
 			EventPayloadType = -1;
-			foreach (var map in description.MediaAttributes.OfType<Sdp.Rtp.MapAttribute>()) {
+			foreach (var map in description.MediaAttributes.OfType<Sdp.Rtp.MapAttribute>().OrderBy(m => Preference(m.FormatName))) {
 				var format = new FormatInfo(map.FormatName, map.ClockRate, map.FormatParameters != null ? int.Parse(map.FormatParameters) : Type == StreamType.Audio ? 1 : 0);
 				if (GetCodecDisabled(format.Name)) {
 					continue;
@@ -247,7 +283,7 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			var header = new RtpPacketHeader {
 				PayloadType = payloadType,
-				SequenceNumber = _SequenceNumber++ & 0xFFFF,
+				SequenceNumber = (Interlocked.Increment(ref _SequenceNumber) - 1) & 0xFFFF,
 				Timestamp = timestamp & 0xFFFFFFFFL,
 				SynchronizationSource = LocalSynchronizationSource,
 				Marker = marker
@@ -256,8 +292,8 @@ namespace VALMEBEX.LiveSwitch {
 			header.WriteTo(packet, 0);
 			packet.WriteBytes(payload.ToArray(), header.CalculateHeaderLength());
 			Connection.SendRtp(Index, packet.Data);
-			PacketsSent++;
-			BytesSent += packet.Length;
+			Interlocked.Increment(ref _PacketsSent);
+			Interlocked.Add(ref _BytesSent, packet.Length);
 			return true;
 		}
 
@@ -267,8 +303,8 @@ namespace VALMEBEX.LiveSwitch {
 			if (header == null || OutputMuted || !Receives(Direction) || !_ReceivePayloadTypes.TryGetValue(header.PayloadType, out format)) {
 				return;
 			}
-			PacketsReceived++;
-			BytesReceived += packet.Length;
+			Interlocked.Increment(ref _PacketsReceived);
+			Interlocked.Add(ref _BytesReceived, packet.Length);
 			var headerLength = header.CalculateHeaderLength();
 			RaiseReceived(format, DataBuffer.Wrap(packet.ReadBytes(headerLength, packet.Length - headerLength)), header);
 		}

@@ -64,8 +64,12 @@ namespace VALMEBEX.LiveSwitch {
         public bool AudioMuted {
             get { return AudioTrack != null && AudioTrack.Muted; }
             set {
+                // A shared (persistent) element, such as the echo canceller's output mixer, stays
+                // as it is: it carries other media too.
                 if (AudioTrack != null) {
-                    AudioTrack.Muted = value;
+                    foreach (var element in AudioTrack.FindElements(e => !e.Persistent)) {
+                        element.Muted = value;
+                    }
                 }
             }
         }
@@ -79,8 +83,11 @@ namespace VALMEBEX.LiveSwitch {
             }
         }
 
+        /// <summary>
+        /// The size of the last frame that passed; 0x0 before one has.
+        /// </summary>
         public Size VideoSize {
-            get { return _VideoTap == null ? null : _VideoTap.Size; }
+            get { return _VideoTap == null || _VideoTap.Size == null ? new Size(0, 0) : _VideoTap.Size; }
         }
 
         public Future<VideoBuffer> GrabVideoFrame() {

@@ -113,14 +113,23 @@ namespace VALMEBEX.LiveSwitch {
 		}
 
 		/// <summary>
-		/// The encoders take the asked bitrate as their target, within MaxSendBitrate when set.
+		/// The encoders take the asked bitrate as their target, within the send limit when set.
 		/// </summary>
 		internal override bool ApplyBitrateRequest(BitrateRequest bitrateRequest) {
 			var encoders = LocalEncoderElements;
 			foreach (var encoder in encoders) {
-				encoder.TargetBitrate = MaxSendBitrate > 0 ? System.Math.Min(bitrateRequest.Bitrate, MaxSendBitrate) : bitrateRequest.Bitrate;
+				encoder.TargetBitrate = SendLimit > 0 ? System.Math.Min(bitrateRequest.Bitrate, SendLimit) : bitrateRequest.Bitrate;
 			}
 			return encoders.Length > 0;
+		}
+
+		internal override void ApplySendLimit() {
+			var limit = SendLimit;
+			foreach (var encoder in LocalEncoderElements) {
+				if (limit > 0 && (encoder.TargetBitrate <= 0 || encoder.TargetBitrate > limit)) {
+					encoder.TargetBitrate = limit;
+				}
+			}
 		}
 
 		internal override void RaiseReceived(FormatInfo format, DataBuffer payload, RtpPacketHeader header) {

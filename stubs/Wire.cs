@@ -71,9 +71,20 @@ namespace VALMEBEX.LiveSwitch {
 		/// </summary>
 		public string Fingerprint { get; } = BitConverter.ToString(System.Security.Cryptography.SHA256.Create().ComputeHash(Guid.NewGuid().ToByteArray())).Replace('-', ':');
 
-		public long BytesSent { get; private set; }
+		private long _BytesSent, _BytesReceived;
 
-		public long BytesReceived { get; private set; }
+		public long BytesSent {
+			get { return Interlocked.Read(ref _BytesSent); }
+		}
+
+		public long BytesReceived {
+			get { return Interlocked.Read(ref _BytesReceived); }
+		}
+
+		/// <summary>
+		/// The most a datagram carries.
+		/// </summary>
+		public const int MaxDatagramSize = 65507;
 
 		public void SendCheck(string ipAddress, int port, bool response, string connectionId) {
 			var id = Utf8.Encode(connectionId);
@@ -127,7 +138,7 @@ namespace VALMEBEX.LiveSwitch {
 		private void Send(byte[] datagram, string ipAddress, int port) {
 			try {
 				_Socket.Send(datagram, datagram.Length, new IPEndPoint(System.Net.IPAddress.Parse(ipAddress), port));
-				BytesSent += datagram.Length;
+				Interlocked.Add(ref _BytesSent, datagram.Length);
 			} catch (ObjectDisposedException) {
 			} catch (SocketException ex) {
 				Log.Debug("Wire could not send a datagram: " + ex.Message);
@@ -145,7 +156,7 @@ namespace VALMEBEX.LiveSwitch {
 				} catch (ObjectDisposedException) {
 					return;
 				}
-				BytesReceived += datagram.Length;
+				Interlocked.Add(ref _BytesReceived, datagram.Length);
 				try {
 					Dispatch(datagram, remote);
 				} catch (Exception ex) {

@@ -35,6 +35,9 @@ namespace VALMEBEX.LiveSwitch.Opus
 
         protected override void DoProcessFrame(AudioFrame frame, AudioBuffer inputBuffer) {
             var encoded = _Encoder.Encode(inputBuffer.DataBuffer);
+            if (encoded == null) {
+                return;
+            }
             frame.AddBuffer(new AudioBuffer(encoded, OutputFormat));
             RaiseFrame(frame);
             // The encoded data is freed right after RaiseFrame returns.
@@ -43,7 +46,6 @@ namespace VALMEBEX.LiveSwitch.Opus
 
         protected override void DoDestroy() {
             _Encoder.Destroy();
-            _Encoder = null;
         }
     }
 }

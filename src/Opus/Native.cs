@@ -55,12 +55,16 @@ namespace VALMEBEX.LiveSwitch.Opus
         }
 
         /// <summary>
-        /// Encodes one frame of PCM (2.5 to 60 ms) into a pooled buffer.
+        /// Encodes one frame of PCM (2.5 to 60 ms) into a pooled buffer; null once destroyed.
         /// </summary>
         public DataBuffer Encode(DataBuffer pcm) {
+            var encoder = _Encoder;
+            if (encoder == null) {
+                return null;
+            }
             var samples = ToSamples(pcm);
             var packet = new byte[1275];
-            var length = _Encoder.Encode(samples, 0, samples.Length / _ChannelCount, packet, 0, packet.Length);
+            var length = encoder.Encode(samples, 0, samples.Length / _ChannelCount, packet, 0, packet.Length);
             var encoded = _Pool.Take(length);
             encoded.WriteBytes(packet.Length == length ? packet : Copy(packet, length), 0);
             return encoded;
@@ -71,12 +75,16 @@ namespace VALMEBEX.LiveSwitch.Opus
         /// before this one from its redundant copy. Null when nothing is decoded.
         /// </summary>
         public AudioBuffer Decode(AudioBuffer encodedFrame, AudioFormat outputFormat, bool fec) {
+            var decoder = _Decoder;
+            if (decoder == null) {
+                return null;
+            }
             var data = encodedFrame == null ? null : encodedFrame.DataBuffer.ToArray();
             var frameSize = encodedFrame == null || fec ? _PacketSamples : _MaxSamples;
             var samples = new short[frameSize * _ChannelCount];
             int decoded;
             try {
-                decoded = _Decoder.Decode(data, 0, data == null ? 0 : data.Length, samples, 0, frameSize, fec);
+                decoded = decoder.Decode(data, 0, data == null ? 0 : data.Length, samples, 0, frameSize, fec);
             } catch (Concentus.OpusException) {
                 return null;
             }

@@ -29,6 +29,8 @@ namespace VALMEBEX.LiveSwitch.Vpx {
         private int _Height;
         private long _LastPts = -1;
         private readonly Stopwatch _Clock = Stopwatch.StartNew();
+        private readonly object _Lock = new object();
+        private bool _Destroyed;
 
         public Native(bool isEncoder) {
             _IsEncoder = isEncoder;
@@ -51,41 +53,58 @@ namespace VALMEBEX.LiveSwitch.Vpx {
         public int Bitrate {
             get { return _Bitrate; }
             set {
-                _Bitrate = value;
-                if (_Context != IntPtr.Zero) {
-                    Marshal.WriteInt32(_Config, 112, value);
-                    vpx_codec_enc_config_set(_Context, _Config);
+                lock (_Lock) {
+                    _Bitrate = value;
+                    if (_Context != IntPtr.Zero) {
+                        Marshal.WriteInt32(_Config, 112, value);
+                        vpx_codec_enc_config_set(_Context, _Config);
+                    }
                 }
             }
         }
 
         /// <summary>
-        /// Keeps the configuration for the encoder; a running encoder takes it at once. Returns
+        /// Keeps the configuration for the encoder when libvpx accepts it: a running encoder takes
+        /// it at once; before the first frame, a 16x16 encoder is started with it to ask. Returns
         /// libvpx's status, 0 when accepted.
         /// </summary>
         public int SetEncoderConfig(NativeEncoderConfig config) {
-            if (_Context == IntPtr.Zero) {
-                _EncoderConfig = config.DeepCopy();
-                return 0;
+            lock (_Lock) {
+                int result;
+                if (_Context == IntPtr.Zero) {
+                    result = StartEncoder(config, 16, 16);
+                    Free();
+                } else {
+                    WriteConfig(config);
+                    result = vpx_codec_enc_config_set(_Context, _Config);
+                    if (result == 0) {
+                        vpx_codec_control_(_Context, ControlCpuUsed, config.Cpu);
+                    } else {
+                        WriteConfig(_EncoderConfig);
+                    }
+                }
+                if (result == 0) {
+                    _EncoderConfig = config.DeepCopy();
+                }
+                return result;
             }
-            WriteConfig(config);
-            var result = vpx_codec_enc_config_set(_Context, _Config);
-            if (result == 0) {
-                _EncoderConfig = config.DeepCopy();
-                vpx_codec_control_(_Context, ControlCpuUsed, config.Cpu);
-            } else {
-                WriteConfig(_EncoderConfig);
-            }
-            return result;
         }
 
         /// <summary>
         /// Encodes a planar I420 picture; null when libvpx gives no frame for it.
         /// </summary>
         public VideoBuffer Encode(VideoBuffer buffer, VideoFormat outputFormat) {
+            lock (_Lock) {
+                return _Destroyed ? null : DoEncode(buffer, outputFormat);
+            }
+        }
+
+        private VideoBuffer DoEncode(VideoBuffer buffer, VideoFormat outputFormat) {
             if (_Context == IntPtr.Zero || buffer.Width != _Width || buffer.Height != _Height) {
-                Destroy();
-                StartEncoder(buffer.Width, buffer.Height);
+                Free();
+                if (StartEncoder(_EncoderConfig, buffer.Width, buffer.Height) != 0) {
+                    throw new Exception("Could not start the " + Codec + " encoder for " + buffer.Width + "x" + buffer.Height + ".");
+                }
             }
             for (var plane = 0; plane < 3; plane++) {
                 var rows = plane == 0 ? buffer.Height : (buffer.Height + 1) / 2;
@@ -121,6 +140,12 @@ namespace VALMEBEX.LiveSwitch.Vpx {
         /// Decodes one compressed frame into a tight I420 picture; null when there is no picture.
         /// </summary>
         public VideoBuffer Decode(VideoBuffer buffer, VideoFormat outputFormat) {
+            lock (_Lock) {
+                return _Destroyed ? null : DoDecode(buffer, outputFormat);
+            }
+        }
+
+        private VideoBuffer DoDecode(VideoBuffer buffer, VideoFormat outputFormat) {
             if (_Context == IntPtr.Zero) {
                 _Context = Marshal.AllocHGlobal(ContextSize);
                 if (vpx_codec_dec_init_ver(_Context, Interface(), IntPtr.Zero, 0, DecoderAbiVersion) != 0) {
@@ -162,7 +187,17 @@ namespace VALMEBEX.LiveSwitch.Vpx {
             return new VideoBuffer(width, height, output, outputFormat);
         }
 
+        /// <summary>
+        /// Frees the native codec; frames after it give null.
+        /// </summary>
         public void Destroy() {
+            lock (_Lock) {
+                _Destroyed = true;
+                Free();
+            }
+        }
+
+        private void Free() {
             if (_Context != IntPtr.Zero) {
                 vpx_codec_destroy(_Context);
                 Marshal.FreeHGlobal(_Context);
@@ -185,22 +220,25 @@ namespace VALMEBEX.LiveSwitch.Vpx {
             return _IsEncoder ? vpx_codec_vp8_cx() : vpx_codec_vp8_dx();
         }
 
-        private void StartEncoder(int width, int height) {
+        // Returns libvpx's status; the encoder runs only when it is 0.
+        private int StartEncoder(NativeEncoderConfig config, int width, int height) {
             _Config = Marshal.AllocHGlobal(EncoderConfigSize);
             vpx_codec_enc_config_default(Interface(), _Config, 0);
-            WriteConfig(_EncoderConfig);
+            WriteConfig(config);
             Marshal.WriteInt32(_Config, 12, width);
             Marshal.WriteInt32(_Config, 16, height);
             _Context = Marshal.AllocHGlobal(ContextSize);
-            if (vpx_codec_enc_init_ver(_Context, Interface(), _Config, 0, EncoderAbiVersion) != 0) {
+            var result = vpx_codec_enc_init_ver(_Context, Interface(), _Config, 0, EncoderAbiVersion);
+            if (result != 0) {
                 Marshal.FreeHGlobal(_Context);
                 _Context = IntPtr.Zero;
-                throw new Exception("Could not start the " + Codec + " encoder for " + width + "x" + height + ".");
+                return result;
             }
-            vpx_codec_control_(_Context, ControlCpuUsed, _EncoderConfig.Cpu);
+            vpx_codec_control_(_Context, ControlCpuUsed, config.Cpu);
             _Image = vpx_img_alloc(IntPtr.Zero, ImageFormatI420, (uint)width, (uint)height, 1);
             _Width = width;
             _Height = height;
+            return 0;
         }
 
         // Offsets of the vpx_codec_enc_cfg_t fields (vpx_encoder.h, encoder ABI 25).

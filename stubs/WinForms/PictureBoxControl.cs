@@ -38,14 +38,21 @@ namespace VALMEBEX.LiveSwitch.WinForms {
                 VideoWidth = frame.Width;
                 VideoHeight = frame.Height;
             }
-            if (resized) {
-                var handler = OnVideoResize;
-                if (handler != null) {
-                    handler();
+            // Once the control has a window, the resize event and the repaint happen on its thread.
+            MethodInvoker show = () => {
+                if (resized) {
+                    OnVideoResize?.Invoke();
                 }
-            }
-            if (IsHandleCreated) {
-                BeginInvoke(new MethodInvoker(Invalidate));
+                Invalidate();
+            };
+            try {
+                if (IsHandleCreated) {
+                    BeginInvoke(show);
+                } else {
+                    show();
+                }
+            } catch (System.InvalidOperationException) {
+                // The window went away while the frame was on its way.
             }
         }
 

@@ -74,8 +74,9 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.True(SpinWait.SpinUntil(condition, 10000));
 		}
 
-		// Offer, answer and trickled candidates, as a page's signalling hands them across.
-		public static void Connect(PluginPeer offerer, PluginPeer answerer) {
+		// Offer, answer and trickled candidates, as a page's signalling hands them across, the
+		// answer after the given delay.
+		public static void Connect(PluginPeer offerer, PluginPeer answerer, int answerDelay = 0) {
 			offerer.Connection.SetOnLocalCandidate(new Forward(c => answerer.Connection.AddRemoteCandidate(c, new JsPromise())));
 			answerer.Connection.SetOnLocalCandidate(new Forward(c => offerer.Connection.AddRemoteCandidate(c, new JsPromise())));
 			var offer = Run(p => offerer.Connection.CreateOffer(p));
@@ -83,9 +84,11 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Run(p => answerer.Connection.SetRemoteDescription(offer, p));
 			var answer = Run(p => answerer.Connection.CreateAnswer(p));
 			Run(p => answerer.Connection.SetLocalDescription(answer, p));
+			Thread.Sleep(answerDelay);
 			Run(p => offerer.Connection.SetRemoteDescription(answer, p));
 			Until(() => offerer.Connection.Connection.State == ConnectionState.Connected && answerer.Connection.Connection.State == ConnectionState.Connected);
 			Until(() => offerer.Channel.Channel.State == DataChannelState.Connected && answerer.Channel.Channel.State == DataChannelState.Connected);
+			Until(() => offerer.Audio.Stream.State == StreamState.Connected && answerer.Audio.Stream.State == StreamState.Connected);
 		}
 
 		[DefaultMember("Invoke")]
@@ -167,15 +170,18 @@ namespace VALMEBEX.LiveSwitch.Tests {
 
 	public class ConnectionRuleTests {
 		[Fact]
-		public void UnknownLabelIsDroppedAndClosedChannelRejects() {
+		public void SlowAnswerUnknownLabelTooLargeAndClosedChannel() {
 			using (PluginPeer a = new PluginPeer("one"), b = new PluginPeer("two")) {
-				PluginPeer.Connect(a, b);
+				PluginPeer.Connect(a, b, 500);
 				var sent = new JsPromise();
 				a.Channel.PrepareAndSendString("lost", sent);
 				Assert.True(sent.Done.Wait(1000));
 				Assert.Null(sent.Error);
+				var large = new JsPromise();
+				a.Channel.PrepareAndSendString(new string('x', 65001), large);
+				Assert.Contains("larger", (string)large.Error);
 				a.Connection.Close();
-				PluginPeer.Until(() => b.Channel.Channel.State == DataChannelState.Closed);
+				PluginPeer.Until(() => b.Channel.Channel.State == DataChannelState.Closed && (int)b.States.Calls.Last() == (int)ConnectionState.Closed);
 				var refused = new JsPromise();
 				b.Channel.PrepareAndSendString("late", refused);
 				Assert.Contains("Closed", (string)refused.Error);
@@ -229,6 +235,20 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			answerer.SetRemoteDescription(new SessionDescription(SessionDescriptionType.Offer, Sdp.Message.Parse(inactive))).Then(d => { }, e => error = e);
 			Assert.True(((AudioStream)answerer.Streams[0]).RemoteMuted);
 			Assert.Equal(StreamDirection.Inactive, answerer.Streams[0].RemoteDirection);
+
+			// The answer states what both sides allow, in the answerer's preferred order.
+			var both = new RemoteMedia(false, true, new ActiveX.AecContext());
+			var local = new AudioTrack(new Opus.Encoder(new AudioConfig(48000, 2)));
+			var full = Offerer(new AudioStream(local, both.AudioTrack) { PreferredCodecs = new[] { "opus" } }, new DataStream(new DataChannel[0]));
+			full.SetRemoteDescription(new SessionDescription(SessionDescriptionType.Offer, Sdp.Message.Parse(offer)));
+			string answer = null;
+			full.CreateAnswer().Then(d => answer = d.SdpMessage.ToString(), e => { throw e; });
+			Assert.Contains("m=audio 9 RTP/AVPF 111 8 101\r\n", answer);
+			Assert.Contains("a=sendonly", answer);
+			Assert.Equal("opus", ((AudioStream)full.Streams[0]).SendFormat.Name);
+			foreach (var c in new[] { connection, answerer, full }) {
+				c.Close();
+			}
 			Assert.Equal(ErrorCode.StreamDirectionMismatch, new DataStream(new DataChannel[0]).ChangeDirection(StreamDirection.SendOnly).Code);
 		}
 	}

@@ -187,6 +187,11 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			decoder.ProcessFrame(Frame(pcmu, 4294967200L + 960 - 4294967296L, packet));
 			Assert.Equal(40, decoder.MissingDuration);
 			Assert.Equal(4, sink.Data.Count);
+
+			// A frame of another codec is not this decoder's, and leaves no gap behind.
+			decoder.ProcessFrame(Frame(new AudioFormat("opus", 48000, 2), 999999, packet));
+			Assert.Equal(40, decoder.MissingDuration);
+			Assert.Equal(4, sink.Data.Count);
 		}
 
 		// I420 keeps one colour for each 2x2 pixels, so on a gradient of 12 a step the colours

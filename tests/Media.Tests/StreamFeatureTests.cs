@@ -96,7 +96,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.Equal("opus", (string)info["sendFormats"][0]["name"]);
 			Assert.Contains(info["receiveFormats"], f => (string)f["name"] == "PCMU");
 			Assert.Equal((string)info["transportId"], (string)JObject.Parse(A.Audio.GetTransportInfo())["id"]);
-			Assert.Equal(A.Audio.GetTransportInfo(), A.Audio.GetControlTransportInfo());
+			Assert.Equal((string)info["controlTransportId"], (string)JObject.Parse(A.Audio.GetControlTransportInfo())["id"]);
 			Assert.Equal(A.Video.GetLocalCanonicalName(), B.Video.GetRemoteCanonicalName());
 			Assert.Equal(A.Connection.Connection.CanonicalName, A.Audio.GetLocalCanonicalName());
 			Assert.Equal((string)info["transportId"], (string)JObject.Parse(A.Data.GetInfo())["transportId"]);
