@@ -1,9 +1,40 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 namespace VALMEBEX.LiveSwitch.ActiveX
 {
     internal class Helpers {
+        // The handles the plug-in has given out and not yet freed; a page can hand back only these.
+        private static readonly HashSet<int> _Handles = new HashSet<int>();
+
+        public static GCHandle AllocHandle(object target) {
+            var handle = GCHandle.Alloc(target);
+            lock (_Handles) {
+                _Handles.Add((int)GCHandle.ToIntPtr(handle));
+            }
+            return handle;
+        }
+        public static void FreeHandle(GCHandle handle) {
+            lock (_Handles) {
+                if (handle.IsAllocated && _Handles.Remove((int)GCHandle.ToIntPtr(handle))) {
+                    handle.Free();
+                }
+            }
+        }
+        public static T CastHandle<T>(int handle) where T : class {
+            T target = null;
+            lock (_Handles) {
+                if (_Handles.Contains(handle)) {
+                    target = GCHandle.FromIntPtr(new IntPtr(handle)).Target as T;
+                }
+            }
+            if (target == null) {
+                throw new ArgumentException(string.Format("{0} is not the handle of a {1}.", handle, typeof(T).Name));
+            }
+            return target;
+        }
         public static Promise<T> CastJavascriptPromise<T>(object callback) where T : class {
             var promise = new Promise<T>();
             promise.Then(

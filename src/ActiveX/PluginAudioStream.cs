@@ -100,11 +100,11 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         public override void Initialize(int localMediaHandle, int remoteMediaHandle) {
             AudioTrack localTrack = null;
             if(localMediaHandle != 0) {
-                localTrack = (GCHandle.FromIntPtr((IntPtr)localMediaHandle).Target as PluginLocalMedia).AudioTrack;
+                localTrack = Helpers.CastHandle<PluginLocalMedia>(localMediaHandle).AudioTrack;
             }
             AudioTrack remoteTrack = null;
             if(remoteMediaHandle != 0) {
-                remoteTrack = (GCHandle.FromIntPtr((IntPtr)remoteMediaHandle).Target as PluginRemoteMedia).AudioTrack;
+                remoteTrack = Helpers.CastHandle<PluginRemoteMedia>(remoteMediaHandle).AudioTrack;
             }
             _stream = new AudioStream(localTrack, remoteTrack);
             _stream.OnDirectionChange += delegate () {

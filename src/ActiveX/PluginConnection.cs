@@ -27,8 +27,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             for (int i = 0; i < intArr.Length; i++)
             {
                 int streamPtr = intArr[i];
-                GCHandle gchStream = GCHandle.FromIntPtr(new IntPtr(streamPtr));
-                streamArr[i] = (gchStream.Target as PluginStream).Stream;
+                streamArr[i] = Helpers.CastHandle<PluginStream>(streamPtr).Stream;
             }
 
             Log.Info("Connection instantiated.");

@@ -54,8 +54,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             for (int i = 0; i < intArr.Length; i++)
             {
                 int streamPtr = intArr[i];
-                GCHandle gchStream = GCHandle.FromIntPtr(new IntPtr(streamPtr));
-                dataChannelArr[i] = (gchStream.Target as PluginDataChannel).Channel;
+                dataChannelArr[i] = Helpers.CastHandle<PluginDataChannel>(streamPtr).Channel;
             }
 
             _stream = new DataStream(dataChannelArr);

@@ -104,8 +104,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
 
         public void AttachView(int viewHandle)
         {
-            GCHandle gchView = GCHandle.FromIntPtr(new IntPtr(viewHandle));
-            PluginVideoView view = gchView.Target as PluginVideoView;
+            PluginVideoView view = Helpers.CastHandle<PluginVideoView>(viewHandle);
             _localMedia.AttachView(view);
         }
 

@@ -74,6 +74,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             }
             else
             {
+                Media.OnAudioLevel -= Media_OnAudioLevel;
                 Media.OnAudioLevel += Media_OnAudioLevel;
             }
         }
@@ -102,6 +103,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             }
             else
             {
+                Media.OnVideoSize -= Media_OnVideoSize;
                 Media.OnVideoSize += Media_OnVideoSize;
             }
         }
@@ -188,6 +190,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         public void Destroy()
         {
             Media.Destroy();
+            Helpers.FreeHandle(GCHandle);
         }
 
         // PROPERTIES

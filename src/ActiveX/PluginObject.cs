@@ -6,10 +6,11 @@ namespace VALMEBEX.LiveSwitch.ActiveX
     public abstract class PluginObject : IObjectSafety
     {
         private ObjectSafetyOptions m_options = ObjectSafetyOptions.DefaultSafetyFlags;
+        private int m_enabled;
 
         public PluginObject()
         {
-            GCHandle = GCHandle.Alloc(this);
+            GCHandle = Helpers.AllocHandle(this);
         }
 
         static PluginObject()
@@ -30,8 +31,8 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             // all supported
             pdwSupportedOptions = (int)m_options;
 
-            // all enabled
-            pdwEnabledOptions = (int)m_options;
+            // those the host has enabled
+            pdwEnabledOptions = m_enabled;
 
             // success
             return 0;
@@ -40,6 +41,13 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         public int SetInterfaceSafetyOptions(ref Guid iid,
             Int32 dwOptionSetMask, Int32 dwEnabledOptions)
         {
+            // an option that is not supported cannot be set: E_FAIL
+            if ((dwOptionSetMask & ~(int)m_options) != 0)
+            {
+                return unchecked((int)0x80004005);
+            }
+            m_enabled = (m_enabled & ~dwOptionSetMask) | (dwOptionSetMask & dwEnabledOptions);
+
             // return success
             return 0;
         }

@@ -28,7 +28,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
 
         public void AttachView(int viewHandle)
         {
-            var pluginVideoView = GCHandle.FromIntPtr(new IntPtr(viewHandle)).Target as PluginVideoView;
+            var pluginVideoView = Helpers.CastHandle<PluginVideoView>(viewHandle);
             _remoteMedia.AttachView(pluginVideoView);
         }
 

@@ -115,13 +115,13 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             VideoTrack localVideoTrack = null;
             if (localMediaHandle != 0)
             {
-                localVideoTrack = (GCHandle.FromIntPtr(new IntPtr(localMediaHandle)).Target as PluginLocalMedia).VideoTrack;
+                localVideoTrack = Helpers.CastHandle<PluginLocalMedia>(localMediaHandle).VideoTrack;
             }
 
             VideoTrack remoteVideoTrack = null;
             if (remoteMediaHandle != 0)
             {
-                remoteVideoTrack = (GCHandle.FromIntPtr(new IntPtr(remoteMediaHandle)).Target as PluginRemoteMedia).VideoTrack;
+                remoteVideoTrack = Helpers.CastHandle<PluginRemoteMedia>(remoteMediaHandle).VideoTrack;
             }
 
             _stream = new VideoStream(localVideoTrack, remoteVideoTrack);

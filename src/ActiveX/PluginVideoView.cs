@@ -13,11 +13,12 @@ namespace VALMEBEX.LiveSwitch.ActiveX
     public class PluginVideoView : Control, IUserControl, IObjectSafety
     {
         private ObjectSafetyOptions m_options = ObjectSafetyOptions.DefaultSafetyFlags;
+        private int m_enabled;
         private object _onVideoResize;
 
         public PluginVideoView()
         {
-            _handle = GCHandle.Alloc(this);
+            _handle = Helpers.AllocHandle(this);
         }
 
         public bool GetIsLoaded()
@@ -73,6 +74,12 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         private PictureBoxSink _Sink;
         private GCHandle _handle;
 
+        protected override void Dispose(bool disposing)
+        {
+            Helpers.FreeHandle(_handle);
+            base.Dispose(disposing);
+        }
+
         [ComVisible(true)]
         public int GetWidth()
         {
@@ -91,8 +98,8 @@ namespace VALMEBEX.LiveSwitch.ActiveX
             // all supported
             pdwSupportedOptions = (int)m_options;
 
-            // all enabled
-            pdwEnabledOptions = (int)m_options;
+            // those the host has enabled
+            pdwEnabledOptions = m_enabled;
 
             // success
             return 0;
@@ -101,6 +108,13 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         public int SetInterfaceSafetyOptions(ref Guid riid,
             int dwOptionSetMask, int dwEnabledOptions)
         {
+            // an option that is not supported cannot be set: E_FAIL
+            if ((dwOptionSetMask & ~(int)m_options) != 0)
+            {
+                return unchecked((int)0x80004005);
+            }
+            m_enabled = (m_enabled & ~dwOptionSetMask) | (dwOptionSetMask & dwEnabledOptions);
+
             // return success
             return 0;
         }

@@ -191,7 +191,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 		}
 
 		[Fact]
-		public void UnansweredOfferTimesOutIntoFailed() {
+		public void UnansweredOfferTimesOutAndUnansweredChecksFail() {
 			using (var a = new PluginPeer()) {
 				a.Connection.SetTimeout(300);
 				var offer = PluginPeer.Run(p => a.Connection.CreateOffer(p));
@@ -199,6 +199,50 @@ namespace VALMEBEX.LiveSwitch.Tests {
 				PluginPeer.Until(() => a.States.Calls.Count == 3);
 				Assert.Equal(new object[] { (int)ConnectionState.Initializing, (int)ConnectionState.Failing, (int)ConnectionState.Failed }, a.States.Calls);
 				Assert.Contains("timed out", a.Connection.GetError());
+			}
+
+			// The answerer is gone before the checks start: every check goes unanswered, and the
+			// connection fails well before its timeout.
+			var offerer = Offerer(new AudioStream(null, null), new DataStream(new DataChannel[0]));
+			var gone = Offerer(new AudioStream(null, null), new DataStream(new DataChannel[0]));
+			offerer.CreateOffer().Then(o => { offerer.SetLocalDescription(o); gone.SetRemoteDescription(o); }, e => { throw e; });
+			Candidate candidate = null;
+			gone.OnLocalCandidate += (c, local) => candidate = local;
+			gone.CreateAnswer().Then(answer => { gone.SetLocalDescription(answer); offerer.SetRemoteDescription(answer); }, e => { throw e; });
+			PluginPeer.Until(() => candidate != null);
+			gone.Close();
+			offerer.AddRemoteCandidate(candidate);
+			PluginPeer.Until(() => offerer.State == ConnectionState.Failed);
+			Assert.Equal("No candidate pair answered its checks.", offerer.Error.Message);
+		}
+
+		[Fact]
+		public void PluginTakesBackOnlyItsLiveHandlesAndIsSafeOnlyAsTheHostAsks() {
+			var channel = new PluginDataChannel();
+			channel.Initialize("chat", true, "");
+			Assert.Throws<ArgumentException>(() => new PluginConnection().Initialize(PluginPeer.JsArray(channel.GetHandle())));
+			var media = new PluginLocalMedia();
+			media.Initialize(false, false, false);
+			var handle = media.GetHandle();
+			media.Destroy();
+			Assert.Throws<ArgumentException>(() => new PluginAudioStream().Initialize(handle, 0));
+			var view = new PluginVideoView();
+			handle = view.GetHandle();
+			view.Dispose();
+			var remote = new PluginRemoteMedia();
+			remote.Initialize(false, false);
+			Assert.Throws<ArgumentException>(() => remote.AttachView(handle));
+			remote.Destroy();
+
+			var iid = Guid.Empty;
+			foreach (var safety in new IObjectSafety[] { channel, new PluginVideoView() }) {
+				safety.GetInterfaceSafetyOptions(ref iid, out var supported, out var enabled);
+				Assert.Equal((int)ObjectSafetyOptions.DefaultSafetyFlags, supported);
+				Assert.Equal(0, enabled);
+				Assert.Equal(0, safety.SetInterfaceSafetyOptions(ref iid, 3, 1));
+				Assert.NotEqual(0, safety.SetInterfaceSafetyOptions(ref iid, 8, 8));
+				safety.GetInterfaceSafetyOptions(ref iid, out supported, out enabled);
+				Assert.Equal((int)ObjectSafetyOptions.InterfaceSafeForUntrustedCaller, enabled);
 			}
 		}
 
