@@ -964,9 +964,8 @@ namespace VALMEBEX.LiveSwitch
 		private void ScrubTransport(TransportStats transportStats, TransportStats lastTransportStats)
 		{
 			// Every entry whose id matches is replaced by a new TransportInfo built from the
-			// current and previous stats. A null transportStats changes nothing, but a null
-			// Transports array throws.
-			for (var i = 0; i < Transports.Length; i++)
+			// current and previous stats. A null transportStats or Transports array changes nothing.
+			for (var i = 0; Transports != null && i < Transports.Length; i++)
 			{
 				var transportInfo = Transports[i];
 				if (transportInfo != null && transportStats != null && transportInfo.Id == transportStats.Id)

@@ -407,13 +407,16 @@ namespace VALMEBEX.LiveSwitch {
         }
 
         /// <summary>
-        /// The first call fixes the time base and opens the file.
+        /// The first call fixes the time base and opens the file; after Close, nothing is written.
         /// </summary>
         public bool Write(bool send, long systemTimestamp, DataBuffer[] payload, string sourceIPAddress, string destinationIPAddress, int sourcePort, int destinationPort) {
             if (_BaseTimestamp == -1) {
                 _BaseTimestamp = DateTime.UtcNow.Ticks;
                 _FirstTimestamp = systemTimestamp;
                 Open();
+            }
+            if (!_Opened) {
+                return false;
             }
 
             var addressType = LocalNetwork.GetAddressType(sourceIPAddress);

@@ -431,7 +431,9 @@ namespace VALMEBEX.LiveSwitch {
                     var branch = (TBranch)element;
                     var tracks = branch.Tracks;
                     foreach (var track in tracks) {
-                        results.AddRange(track.FindElements(where, recurse));
+                        if (track != null) {
+                            results.AddRange(track.FindElements(where, recurse));
+                        }
                     }
                 }
             }
@@ -466,7 +468,9 @@ namespace VALMEBEX.LiveSwitch {
                     var branch = (TBranch)element;
                     var tracks = branch.Tracks;
                     foreach (var track in tracks) {
-                        results.AddRange(track.FindElements<T>(recurse));
+                        if (track != null) {
+                            results.AddRange(track.FindElements<T>(recurse));
+                        }
                     }
                 }
             }

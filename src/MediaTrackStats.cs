@@ -229,7 +229,7 @@ namespace VALMEBEX.LiveSwitch
                 instance.Stopped == Stopped &&
                 instance.Detached == Detached &&
                 instance.Muted == Muted &&
-                instance.SynchronizationSources == SynchronizationSources &&
+                System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(instance.SynchronizationSources, SynchronizationSources) &&
                 instance.MinBitrate == MinBitrate &&
                 instance.MaxBitrate == MaxBitrate &&
                 instance.Bitrate == Bitrate &&

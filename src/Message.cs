@@ -680,11 +680,11 @@ namespace VALMEBEX.LiveSwitch {
 			});
 		}
 		public static Message FromJson(string messageJson) {
-			// The factory passes a null type so that "type" and "apiVersion" come only from the
-			// JSON. Keys that the reader does not know are ignored by the switch in
+			// The factory uses the private constructor so that "type" and "apiVersion" come only
+			// from the JSON. Keys that the reader does not know are ignored by the switch in
 			// PropertyFromJson.
 			return JsonSerializer.DeserializeObject<Message>(messageJson, delegate() {
-					return new Message(null);
+					return new Message();
 				}, delegate(Message message, string name, string valueJson) {
 				message.PropertyFromJson(name, valueJson);
 			});
@@ -783,6 +783,9 @@ namespace VALMEBEX.LiveSwitch {
 			}
 			if (ApiVersion != null) {
 				jsonObject["apiVersion"] = JsonSerializer.SerializeString(ApiVersion);
+			}
+			if (Timestamp != 0) {
+				jsonObject["timestamp"] = JsonSerializer.SerializeLong(Timestamp);
 			}
 		}
 		/// <summary>

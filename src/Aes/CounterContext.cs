@@ -12,7 +12,7 @@ namespace VALMEBEX.LiveSwitch.Aes {
             this.Aes.Key = key.ToArray();
             this.Aes.Mode = System.Security.Cryptography.CipherMode.ECB;
             this.Aes.Padding = System.Security.Cryptography.PaddingMode.None;
-            byte[] initialValue = new byte[key.Length];
+            byte[] initialValue = new byte[this.Aes.BlockSize / 8];
             var rngCsp = System.Security.Cryptography.RandomNumberGenerator.Create();
             try
             {

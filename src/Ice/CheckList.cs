@@ -385,30 +385,30 @@ namespace VALMEBEX.LiveSwitch.Ice
 				// host base candidate, not the reflexive one.
 				candidatePair.Local = ((LocalReflexiveCandidate)candidatePair.Local).LocalHostBaseCandidate;
 			}
-			CandidatePair existing = null;
-			var key = candidatePair.ToString();
-			if (_OrdinaryCheckListHash.TryGetValue(key, out existing))
-			{
-				if(existing != candidatePair) // we have a new instance with the same key
-				{
-					// A new instance replaces an existing one only when the old one is Closed or
-					// Failed. The hash entry is overwritten below.
-					if (existing.State != CandidatePairState.Closed && existing.State != CandidatePairState.Failed)
-					{
-						// we have a working pair, ignore this one and stop it from working...
-						candidatePair.Stop();
-						return false;
-					}
-					else // old one is failed or closed, so remove it, so that we can try again with the new one
-					{
-						_OrdinaryCheckList.Remove(existing);
-					}
-				}
-			}
 			bool inserted = false;
 			int i;
 			lock (_Lock)
 			{
+				CandidatePair existing = null;
+				var key = candidatePair.ToString();
+				if (_OrdinaryCheckListHash.TryGetValue(key, out existing))
+				{
+					if(existing != candidatePair) // we have a new instance with the same key
+					{
+						// A new instance replaces an existing one only when the old one is Closed or
+						// Failed. The hash entry is overwritten below.
+						if (existing.State != CandidatePairState.Closed && existing.State != CandidatePairState.Failed)
+						{
+							// we have a working pair, ignore this one and stop it from working...
+							candidatePair.Stop();
+							return false;
+						}
+						else // old one is failed or closed, so remove it, so that we can try again with the new one
+						{
+							_OrdinaryCheckList.Remove(existing);
+						}
+					}
+				}
 				for (i = 0; (i < _OrdinaryCheckList.Count && inserted == false); i++)
 				{
 					// higher priority = lower value

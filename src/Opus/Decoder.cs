@@ -98,6 +98,7 @@ namespace VALMEBEX.LiveSwitch.Opus
                 // Whatever gap is left after FEC is filled with concealment or silence until
                 // MissingDuration is no longer positive. Each pass must produce a buffer with a
                 // positive duration, or the loop would never end.
+                var plcIndex = 0;
                 while (MissingDuration > 0) {
                     AudioBuffer plcBuffer = DecodePlc();
                     if (plcBuffer == null) {
@@ -109,9 +110,9 @@ namespace VALMEBEX.LiveSwitch.Opus
                         Log.Verbose("Opus decoder generated " + missingDuration.ToString() + "ms of audio using packet loss concealment (PLC).");
                     }
                     MissingDuration -= missingDuration;
-                    // Each concealment buffer is inserted at the front, so that concealed audio
-                    // plays before the FEC-recovered frame and the current frame.
-                    _DecodedBuffers.Insert(0, plcBuffer);
+                    // Concealment buffers are inserted in order ahead of the others, so that concealed
+                    // audio plays before the FEC-recovered frame and the current frame.
+                    _DecodedBuffers.Insert(plcIndex++, plcBuffer);
                 }
                 // DecodeNormal may add null to the list. Both loops in DoProcessFrame skip null
                 // entries.

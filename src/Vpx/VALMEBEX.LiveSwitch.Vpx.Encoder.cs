@@ -41,10 +41,11 @@ namespace VALMEBEX.LiveSwitch.Vpx {
                 var quantizer = 31 + mult;
                 // The native config is pushed only when the quantizer actually changes.
                 if (quantizer != _Config.MaxQuantizer) {
-                    _Config.MaxQuantizer = quantizer;
+                    var config = _Config.DeepCopy();
+                    config.MaxQuantizer = quantizer;
                     // A rejected update throws and leaves the stored config at its last accepted
                     // value.
-                    if (SetCodecConfig(_Config) != 0) {
+                    if (SetCodecConfig(config) != 0) {
                         throw new Exception("Unable to update " + Label + " configuration.");
                     }
                 }

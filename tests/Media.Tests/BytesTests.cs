@@ -61,6 +61,12 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.Equal("e03ead0935c95e80e166b16dd92b4eb4" + "d23513162b02d0f72a43a2fe4a5f97ab" + "41e95b3bb0a2e8dd477901e4fca894c0", keystream.ToHexString());
 			Assert.Equal(Hex("F0F1F2F3F4F5F6F7F8F9FAFBFCFD0003"), counter);
 			context.Clear();
+
+			// AES-256, NIST SP 800-38A F.5.5: the first counter block.
+			var aes256 = new CounterContext(DataBuffer.Wrap(Hex("603DEB1015CA71BE2B73AEF0857D77811F352C073B6108D72D9810A30914DFF4")));
+			var block = DataBuffer.Wrap(new byte[16]);
+			Assert.True(aes256.GenerateKeystream(block, 16, Hex("F0F1F2F3F4F5F6F7F8F9FAFBFCFDFEFF")));
+			Assert.Equal("0bdf7df1591716335e9a8b15c860c502", block.ToHexString());
 		}
 
 		[Fact]

@@ -158,7 +158,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			var encoder = new Opus.Encoder(Mono);
 			var encoded = new Capture(new Opus.Format(Mono));
 			encoder.AddOutput(encoded);
-			for (var n = 0; n < 4; n++) {
+			for (var n = 0; n < 5; n++) {
 				encoder.ProcessFrame(Tone(n * 960));
 			}
 			foreach (var ptime in new[] { 20, 40 }) {
@@ -177,6 +177,20 @@ namespace VALMEBEX.LiveSwitch.Tests {
 				Assert.False(decoded.Buffers[3].GeneratedByPlc || decoded.Buffers[3].RecoveredByFec);
 				Assert.Equal(20 - ptime, decoder.MissingDuration);
 			}
+
+			// A longer gap: the concealed frames play in the order the native decoder made them.
+			var pcm = new Pcm.Format(Mono);
+			Func<int, AudioBuffer> packet = n => new AudioBuffer(DataBuffer.Wrap(encoded.Data[n]), new Opus.Format(Mono));
+			var reference = new Opus.Native(false, 48000, 1, 20);
+			reference.Decode(packet(0), pcm, false);
+			var recovered = reference.Decode(packet(4), pcm, true) != null;
+			var concealed = Enumerable.Range(0, recovered ? 2 : 3).Select(i => reference.Decode(null, pcm, false).DataBuffer.ToArray()).ToList();
+			var gap = new Opus.Decoder(Mono);
+			var played = Chain(new Opus.Encoder(Mono), gap, new Capture(new Opus.Format(Mono)));
+			foreach (var n in new[] { 0, 4 }) {
+				gap.ProcessFrame(new AudioFrame(20, packet(n)) { Timestamp = n * 960 });
+			}
+			Assert.Equal(concealed, played.Buffers.Select((b, i) => b.GeneratedByPlc ? played.Data[i] : null).Where(d => d != null));
 		}
 
 		[Fact]

@@ -54,6 +54,8 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.Same(json, message.ToJson());
 			message.Timestamp = 5;
 			Assert.NotSame(json, message.ToJson());
+			Assert.Equal(5, Message.FromJson(message.ToJson()).Timestamp);
+			Assert.Null(Message.FromJson("{\"type\":\"join\"}").ApiVersion);
 		}
 
 		[Fact]
@@ -167,7 +169,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 		private static MediaStreamStats StreamStats(long frames, bool muted) {
 			var transport = new TransportStats { Id = "t1", BytesSent = frames * 100 };
 			transport.RtcpTransport = new TransportStats { Id = "t2" };
-			var track = new MediaTrackStats { Id = "track", FramesSent = frames, Muted = muted };
+			var track = new MediaTrackStats { Id = "track", FramesSent = frames, Muted = muted, SynchronizationSources = new long[] { 1234 } };
 			return new MediaStreamStats {
 				Id = "s", Transport = transport, Direction = StreamDirection.SendOnly,
 				Senders = new[] { new MediaSenderStats { Id = "snd", NackCount = frames, Track = track } }
@@ -213,6 +215,9 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.Null(info.DataStream.Id);
 			Assert.Equal(50, info.Transports[0].Report.BytesSent);
 			Assert.Contains("\"framesSent\":5", ConnectionInfo.FromJson(info.ToJson()).ToJson());
+			var noTransports = new ConnectionInfo("u", "d", "c", "id", null, null, null, false, false, "sendrecv", null, null, null, null);
+			noTransports.PopulateInfo(stats, null, EventType.ConnectionStats);
+			Assert.Equal(5, noTransports.AudioStream.Sender.Track.Report.FramesSent);
 		}
 
 		[Fact]

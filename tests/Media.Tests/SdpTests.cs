@@ -159,6 +159,7 @@ namespace VALMEBEX.LiveSwitch.Tests {
 			Assert.True(dump.WriteRtcp(false, 10003000, new[] { rtcp, rtcp }));
 			Assert.True(dump.WriteBye(true, 10004000));
 			Assert.True(dump.Close());
+			Assert.False(dump.WriteRtp(true, 10005000, rtp, DataBuffer.Wrap(new byte[] { 0xAA })));
 
 			var text = File.ReadAllText(path);
 			File.Delete(path);
