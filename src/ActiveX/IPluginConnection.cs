@@ -8,7 +8,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX {
     [ComVisible(true), Guid(PluginConstants.IPluginConnection), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IPluginConnection {
         int GetHandle();
-        void Initialize(object streamPtrs);
+        void Initialize(object streamHandles);
         string GetId();
         string GetCanonicalName();
         string GetExternalId();

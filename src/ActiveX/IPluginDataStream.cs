@@ -27,7 +27,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX {
         bool GetRemoteReceive();
         bool GetRemoteSend();
         int GetRemoteDirection();
-        void Initialize(object dataChannelPtr);
+        void Initialize(object dataChannelHandles);
         void SetOnDirectionChange(object callback);
         void SetOnStateChange(object callback);
         string GetInfo();

@@ -51,16 +51,16 @@ namespace VALMEBEX.LiveSwitch.ActiveX {
 		public void AttachView(PluginVideoView view) {
 			_view = view;
 			_view.BackColor = Color.Black;
-			var viewSink = (PictureBoxSink)(object)this.ViewSink;
+			var viewSink = (PictureBoxSink)this.ViewSink;
 			_view.Sink = viewSink;
 
-			var pbc = viewSink.View;
-			pbc.Location = new Point(0, 0);
-			pbc.Width = _view.Width;
-			pbc.Height = _view.Height;
-			pbc.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
+			var pictureBoxControl = viewSink.View;
+			pictureBoxControl.Location = new Point(0, 0);
+			pictureBoxControl.Width = _view.Width;
+			pictureBoxControl.Height = _view.Height;
+			pictureBoxControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 
-			_view.Controls.Add(pbc);
+			_view.Controls.Add(pictureBoxControl);
 		}
 
         protected override VALMEBEX.LiveSwitch.AudioSink CreateAudioRecorder(AudioFormat inputFormat) {

@@ -5,7 +5,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
 {
     [ClassInterfaceAttribute(ClassInterfaceType.None)]
     [ProgId("fm.liveswitch.AudioStream")]
-    [Guid("26DE81BE-7EEB-3CB8-AE8E-822E24222508")]
+    [Guid(PluginConstants.PluginAudioStream)]
     [ComVisible(true)]
     [ComDefaultInterface(typeof(IPluginAudioStream))]
     public class PluginAudioStream : PluginMediaStream, IPluginAudioStream

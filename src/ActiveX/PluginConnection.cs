@@ -20,19 +20,18 @@ namespace VALMEBEX.LiveSwitch.ActiveX
         private object _onExternalIdChangeCallback;
         private object _onSignallingStateChangeCallback;
 
-        public void Initialize(object streamPtrs)
+        public void Initialize(object streamHandles)
         {
-            int[] intArr = Helpers.CastJavascriptArray<int>(streamPtrs);
-            Stream[] streamArr = new Stream[intArr.Length];
-            for (int i = 0; i < intArr.Length; i++)
+            int[] handles = Helpers.CastJavascriptArray<int>(streamHandles);
+            Stream[] streams = new Stream[handles.Length];
+            for (int i = 0; i < handles.Length; i++)
             {
-                int streamPtr = intArr[i];
-                streamArr[i] = Helpers.CastHandle<PluginStream>(streamPtr).Stream;
+                streams[i] = Helpers.CastHandle<PluginStream>(handles[i]).Stream;
             }
 
             Log.Info("Connection instantiated.");
 
-            _connection = new Connection(new object(), streamArr);
+            _connection = new Connection(new object(), streams);
             _connection.OnLocalDescription += (connection, localDescription) =>
             {
                 try
@@ -117,13 +116,13 @@ namespace VALMEBEX.LiveSwitch.ActiveX
                     Log.Error("Could not raise Connection.OnRemoteCandidate.", e);
                 }
             };
-            _connection.OnExternalIdChange += (id1, id2) =>
+            _connection.OnExternalIdChange += (oldExternalId, newExternalId) =>
             {
                 try
                 {
                     if (_onExternalIdChangeCallback != null)
                     {
-                        Helpers.CastJavascriptFunction<string, string>(_onExternalIdChangeCallback).Invoke(id1, id2);
+                        Helpers.CastJavascriptFunction<string, string>(_onExternalIdChangeCallback).Invoke(oldExternalId, newExternalId);
                     }
                 }
                 catch (Exception e)

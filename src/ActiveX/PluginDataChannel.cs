@@ -97,11 +97,11 @@ namespace VALMEBEX.LiveSwitch.ActiveX
 
         public void PrepareAndSendBytes(string data, object promise)
         {
-            byte[] data2 = Base64.Decode(data);
+            byte[] bytes = Base64.Decode(data);
             if (promise != null)
             {
                 Promise<object> _promise = Helpers.CastJavascriptPromise<object>(promise);
-                Channel.PrepareAndSendMessage(DataBuffer.Wrap(data2), _promise);
+                Channel.PrepareAndSendMessage(DataBuffer.Wrap(bytes), _promise);
             }
         }
 

@@ -47,17 +47,16 @@ namespace VALMEBEX.LiveSwitch.ActiveX
 
         public override Stream Stream { get { return _stream; } }
 
-        public void Initialize(object dataChannelPtr)
+        public void Initialize(object dataChannelHandles)
         {
-            int[] intArr = Helpers.CastJavascriptArray<int>(dataChannelPtr);
-            DataChannel[] dataChannelArr = new DataChannel[intArr.Length];
-            for (int i = 0; i < intArr.Length; i++)
+            int[] handles = Helpers.CastJavascriptArray<int>(dataChannelHandles);
+            DataChannel[] dataChannels = new DataChannel[handles.Length];
+            for (int i = 0; i < handles.Length; i++)
             {
-                int streamPtr = intArr[i];
-                dataChannelArr[i] = Helpers.CastHandle<PluginDataChannel>(streamPtr).Channel;
+                dataChannels[i] = Helpers.CastHandle<PluginDataChannel>(handles[i]).Channel;
             }
 
-            _stream = new DataStream(dataChannelArr);
+            _stream = new DataStream(dataChannels);
             _stream.OnDirectionChange += () =>
             {
                 try

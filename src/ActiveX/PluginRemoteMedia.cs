@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace VALMEBEX.LiveSwitch.ActiveX
 {
-    [Guid("28235271-76CF-3DDF-9DEF-777DBE74558F")]
+    [Guid(PluginConstants.PluginRemoteMedia)]
     [ProgId("fm.liveswitch.RemoteMedia")]
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]

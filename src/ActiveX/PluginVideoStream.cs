@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace VALMEBEX.LiveSwitch.ActiveX
 {
-    [Guid("961B293E-89B6-3E19-A477-2EA47FFDA22F")]
+    [Guid(PluginConstants.PluginVideoStream)]
     [ProgId("fm.liveswitch.VideoView")]
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]

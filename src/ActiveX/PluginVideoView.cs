@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace VALMEBEX.LiveSwitch.ActiveX
 {
-    [Guid("FE10DF6B-51B5-39B0-B1FE-3EB66DFF458B")]
+    [Guid(PluginConstants.PluginVideoViewClassId)]
     [ProgId("fm.liveswitch.VideoView")]
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]
@@ -163,7 +163,7 @@ namespace VALMEBEX.LiveSwitch.ActiveX
                 return (int)Sink.ViewScale;
             }
 
-            return 1;
+            return (int)LayoutScale.Contain;
         }
         public void SetViewScale(int viewScale)
         {
