@@ -958,7 +958,7 @@ namespace VALMEBEX.LiveSwitch
 		{
 			// These are the only three event types that carry statistics. The strings must match
 			// the event names exactly, with no case folding.
-			return eventType == "connection.stats" || eventType == "connection.closed" || eventType == "connection.failed";
+			return eventType == EventType.ConnectionStats || eventType == EventType.ConnectionClosed || eventType == EventType.ConnectionFailed;
 		}
 
 		private void ScrubTransport(TransportStats transportStats, TransportStats lastTransportStats)
@@ -1007,7 +1007,7 @@ namespace VALMEBEX.LiveSwitch
 
 							// for the sake of lower bandwidth, we're not reporting some
 							// of the duplicated data for each periodic event (connection.stats)
-							if (eventType == "connection.stats")
+							if (eventType == EventType.ConnectionStats)
 							{
 								// On connection.stats these fields are cleared in place, so the
 								// same instance no longer holds its id, formats or encodings. The
@@ -1041,7 +1041,7 @@ namespace VALMEBEX.LiveSwitch
 
 							// for the sake of lower bandwidth, we're not reporting some
 							// of the duplicated data for each periodic event (connection.stats)
-							if (eventType == "connection.stats")
+							if (eventType == EventType.ConnectionStats)
 							{
 								VideoStreams[i].Id = null;
 								VideoStreams[i].SendDisabled = false;
@@ -1071,7 +1071,7 @@ namespace VALMEBEX.LiveSwitch
 
 						// for the sake of lower bandwidth, we're not reporting some
 						// of the duplicated data for each periodic event (connection.stats)
-						if (eventType == "connection.stats")
+						if (eventType == EventType.ConnectionStats)
 						{
 							DataStream.Id = null;
 						}
