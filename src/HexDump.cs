@@ -440,7 +440,6 @@ namespace VALMEBEX.LiveSwitch {
             // their fields.
             var ipHeaderLength = addressType == AddressType.IPv4 ? _IPv4Header.Length : _IPv6Header.Length;
             var udpHeaderLength = _UdpHeader.Length;
-            var udpProtocolNumber = _UdpProtocolNumber;
             var payloadLength = 0;
 
             for (var x = 0; x < payload.Length; x++) {
@@ -454,7 +453,7 @@ namespace VALMEBEX.LiveSwitch {
                 // payload gives 20 + 8 + 100 = 128.
                 _IPv4Header.Write16(ipHeaderLength + udpHeaderLength + payloadLength, 2); // total length
 
-                _IPv4Header.Write8(udpProtocolNumber, 9); // transport protocol
+                _IPv4Header.Write8(_UdpProtocolNumber, 9); // transport protocol
                 _IPv4Header.Write16(0, 10); // checksum
 
                 _IPv4Header.WriteBytes(LocalNetwork.GetAddressBytes(sourceIPAddress), 12);
@@ -468,7 +467,7 @@ namespace VALMEBEX.LiveSwitch {
                 // payload gives 8 + 100 = 108.
                 _IPv6Header.Write16(udpHeaderLength + payloadLength, 4); // payload length
 
-                _IPv6Header.Write8(udpProtocolNumber, 6); // next header number
+                _IPv6Header.Write8(_UdpProtocolNumber, 6); // next header number
 
                 _IPv6Header.WriteBytes(LocalNetwork.GetAddressBytes(sourceIPAddress), 8);
                 _IPv6Header.WriteBytes(LocalNetwork.GetAddressBytes(destinationIPAddress), 24);

@@ -51,10 +51,10 @@ namespace VALMEBEX.LiveSwitch.Aes {
         private static void IncrementCounter(byte[] counter) {
             var low = BitAssistant.CastInteger(counter[15]);
             if (low == 255) {
-                counter[15] = (byte)0;
+                counter[15] = 0;
                 var high = BitAssistant.CastInteger(counter[14]);
                 if (high == 255) {
-                    counter[14] = (byte)0;
+                    counter[14] = 0;
                 } else {
                     counter[14] = (byte)(high + 1);
                 }

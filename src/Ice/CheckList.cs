@@ -485,9 +485,7 @@ namespace VALMEBEX.LiveSwitch.Ice
 
 		public CandidatePair FindMatchingCandidatePair(CandidatePair cp)
 		{
-			Candidate local = cp.Local;
-			Candidate remote = cp.Remote;
-			return FindMatchingCandidatePair(local, remote);
+			return FindMatchingCandidatePair(cp.Local, cp.Remote);
 		}
 
 		public override string ToString()

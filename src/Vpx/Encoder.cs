@@ -31,7 +31,7 @@ namespace VALMEBEX.LiveSwitch.Vpx {
         public double Quality {
             get {
                 // Example: a MaxQuantizer of 47 reads back as 1 - 16/32 = 0.5.
-                return (1.0 - (double)(_Config.MaxQuantizer - 31) / 32.0);
+                return (1.0 - (_Config.MaxQuantizer - 31) / 32.0);
             }
             set {
                 var validatedValue = value < 0.0 ? 0.0 : value > 1.0 ? 1.0 : value;

@@ -154,7 +154,7 @@ namespace VALMEBEX.LiveSwitch.Vpx {
         public bool ResizeAllowed {
             get { return _Config.ResizeAllowed == 1; }
             // Stored as 1 or 0; the getter treats only 1 as true.
-            set { _Config.ResizeAllowed = value == true ? 1 : 0; }
+            set { _Config.ResizeAllowed = value ? 1 : 0; }
         }
 
         public int ScaledWidth {
