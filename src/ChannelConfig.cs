@@ -25,11 +25,11 @@ namespace VALMEBEX.LiveSwitch {
         /// <summary>
         /// Convert a channel configuration to a JSON string.
         /// </summary>
-        /// <param name="clientConfig">The client config.</param>
-        public static string ToJson(ChannelConfig clientConfig) {
+        /// <param name="channelConfig">The channel config.</param>
+        public static string ToJson(ChannelConfig channelConfig) {
             // Recording is written only when it has a value. A null leaves the key out, and
             // FromJson then leaves it null again.
-            return JsonSerializer.SerializeObject(clientConfig, delegate (ChannelConfig config, Dictionary<string, string> dict) {
+            return JsonSerializer.SerializeObject(channelConfig, delegate (ChannelConfig config, Dictionary<string, string> dict) {
                 if (config.Recording.HasValue) {
                     dict["recording"] = JsonSerializer.SerializeBoolean(config.Recording);
                 }
@@ -39,9 +39,9 @@ namespace VALMEBEX.LiveSwitch {
         /// <summary>
         /// Convert a JSON string to a channel configuration.
         /// </summary>
-        /// <param name="clientConfigJson">The client configuration JSON.</param>
-        public static ChannelConfig FromJson(string clientConfigJson) {
-            return JsonSerializer.DeserializeObject(clientConfigJson,
+        /// <param name="channelConfigJson">The channel configuration JSON.</param>
+        public static ChannelConfig FromJson(string channelConfigJson) {
+            return JsonSerializer.DeserializeObject(channelConfigJson,
                 delegate () { return new ChannelConfig(); },
                 delegate (ChannelConfig config, string key, string value) {
                     // Unrecognised keys are ignored. A missing "recording" key leaves Recording

@@ -53,8 +53,7 @@ namespace VALMEBEX.LiveSwitch {
 
 		/// <summary />
 		public ClientInfo(string userId, string userAlias, string deviceId, string deviceAlias, string id, string tag, string[] roles, string region) : base() {
-			// All eight constructors end here. Any argument the shorter overloads do not take
-			// stays null.
+			// The two shorter constructors end here. Any argument they do not take stays null.
 			UserId = userId;
 			UserAlias = userAlias;
 			DeviceId = deviceId;

@@ -40,19 +40,19 @@ namespace VALMEBEX.LiveSwitch {
         // so disabled tracks keep their own value.
         public bool Deactivated {
             get {
-                var active = false;
+                var deactivated = false;
                 var tracks = ActiveTracks;
                 if (tracks != null && tracks.Length > 0) {
-                    active = true;
+                    deactivated = true;
                     for (var i = 0; i < tracks.Length; i++) {
                         var track = tracks[i];
                         if (!track.Deactivated) {
-                            active = false;
+                            deactivated = false;
                             break;
                         }
                     }
                 }
-                return active;
+                return deactivated;
             }
             set {
                 var tracks = ActiveTracks;
@@ -67,19 +67,19 @@ namespace VALMEBEX.LiveSwitch {
 
         public bool Disabled {
             get {
-                var active = false;
+                var disabled = false;
                 var tracks = Tracks;
                 if (tracks != null && tracks.Length > 0) {
-                    active = true;
+                    disabled = true;
                     for (var i = 0; i < tracks.Length; i++) {
                         var track = tracks[i];
                         if (!track.Disabled) {
-                            active = false;
+                            disabled = false;
                             break;
                         }
                     }
                 }
-                return active;
+                return disabled;
             }
         }
 
@@ -87,19 +87,19 @@ namespace VALMEBEX.LiveSwitch {
         // paused.
         public bool Paused {
             get {
-                var active = false;
+                var paused = false;
                 var tracks = ActiveTracks;
                 if (tracks != null && tracks.Length > 0) {
-                    active = true;
+                    paused = true;
                     for (var i = 0; i < tracks.Length; i++) {
                         var track = tracks[i];
                         if (!track.Paused) {
-                            active = false;
+                            paused = false;
                             break;
                         }
                     }
                 }
-                return active;
+                return paused;
             }
         }
 
@@ -184,20 +184,20 @@ namespace VALMEBEX.LiveSwitch {
             return Label;
         }
 
-        private bool Destroyed = false;
+        private bool _Destroyed = false;
 
-        private object DestroyLock = new object();
+        private object _DestroyLock = new object();
 
         // The lock lets only the first call proceed, even across threads, and later calls return
         // false. The flag is set before tracks are destroyed, so a re-entrant call during
         // destruction also returns false. Persistent tracks are left alone. The result is true
         // whatever the tracks report.
         public virtual bool Destroy() {
-            lock (DestroyLock) {
-                if (Destroyed) {
+            lock (_DestroyLock) {
+                if (_Destroyed) {
                     return false;
                 }
-                Destroyed = true;
+                _Destroyed = true;
             }
             var tracks = Tracks;
             for (var i = 0; i < tracks.Length; i++) {

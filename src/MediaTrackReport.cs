@@ -40,23 +40,23 @@ namespace VALMEBEX.LiveSwitch {
 		internal MediaTrackReport(MediaTrackStats stats, MediaTrackStats lastStats) : base() {
 			// When lastStats is null, each previous value below is replaced by a zero of the
 			// matching type instead of being dereferenced.
-			var inflate = lastStats == null;
+			var useZero = lastStats == null;
 			// ProcessInteger, ProcessLong and ProcessDouble belong to Report, and their result
 			// decides whether a field is set or left null. A null field is left out of the JSON.
-			MinBitrate = ProcessInteger(stats.MinBitrate, inflate ? 0 : lastStats.MinBitrate);
-			MaxBitrate = ProcessInteger(stats.MaxBitrate, inflate ? 0 : lastStats.MaxBitrate);
-			Bitrate = ProcessInteger(stats.Bitrate, inflate ? 0 : lastStats.Bitrate);
+			MinBitrate = ProcessInteger(stats.MinBitrate, useZero ? 0 : lastStats.MinBitrate);
+			MaxBitrate = ProcessInteger(stats.MaxBitrate, useZero ? 0 : lastStats.MaxBitrate);
+			Bitrate = ProcessInteger(stats.Bitrate, useZero ? 0 : lastStats.Bitrate);
 			// The order of these assignments does not matter, since each one reads only its own
 			// pair of fields.
-			FramesCorrupted = ProcessLong(stats.FramesCorrupted, inflate ? 0L : lastStats.FramesCorrupted);
-			FramesDecoded = ProcessLong(stats.FramesDecoded, inflate ? 0L : lastStats.FramesDecoded);
-			FramesDropped = ProcessLong(stats.FramesDropped, inflate ? 0L : lastStats.FramesDropped);
-			FramesEncoded = ProcessLong(stats.FramesEncoded, inflate ? 0L : lastStats.FramesEncoded);
-			FrameHeight = ProcessInteger(stats.FrameHeight, inflate ? 0 : lastStats.FrameHeight);
-			FrameRate = ProcessDouble(stats.FrameRate, inflate ? 0d : lastStats.FrameRate);
-			FramesReceived = ProcessLong(stats.FramesReceived, inflate ? 0L : lastStats.FramesReceived);
-			FramesSent = ProcessLong(stats.FramesSent, inflate ? 0L : lastStats.FramesSent);
-			FrameWidth = ProcessInteger(stats.FrameWidth, inflate ? 0 : lastStats.FrameWidth);
+			FramesCorrupted = ProcessLong(stats.FramesCorrupted, useZero ? 0L : lastStats.FramesCorrupted);
+			FramesDecoded = ProcessLong(stats.FramesDecoded, useZero ? 0L : lastStats.FramesDecoded);
+			FramesDropped = ProcessLong(stats.FramesDropped, useZero ? 0L : lastStats.FramesDropped);
+			FramesEncoded = ProcessLong(stats.FramesEncoded, useZero ? 0L : lastStats.FramesEncoded);
+			FrameHeight = ProcessInteger(stats.FrameHeight, useZero ? 0 : lastStats.FrameHeight);
+			FrameRate = ProcessDouble(stats.FrameRate, useZero ? 0d : lastStats.FrameRate);
+			FramesReceived = ProcessLong(stats.FramesReceived, useZero ? 0L : lastStats.FramesReceived);
+			FramesSent = ProcessLong(stats.FramesSent, useZero ? 0L : lastStats.FramesSent);
+			FrameWidth = ProcessInteger(stats.FrameWidth, useZero ? 0 : lastStats.FrameWidth);
 		}
 
 		/// <summary />

@@ -55,9 +55,9 @@ namespace VALMEBEX.LiveSwitch {
 			}
 		}
 
-		public static string ToJson(NetworkInterfaceInfo client) {
+		public static string ToJson(NetworkInterfaceInfo networkInterfaceInfo) {
 			return JsonSerializer.SerializeObject(
-				client,
+				networkInterfaceInfo,
 				(NetworkInterfaceInfo info, Dictionary<string, string> dict) => info.SerializeProperties(dict)
 			);
 		}
@@ -81,11 +81,11 @@ namespace VALMEBEX.LiveSwitch {
 		/// Returns null when the input parses to null, otherwise a fresh array.
 		/// </summary>
 		public static NetworkInterfaceInfo[] FromJsonArray(string networkInterfaceInfosJson) {
-			var info = JsonSerializer.DeserializeObjectArray(networkInterfaceInfosJson, FromJson);
-			if (info == null) {
+			var networkInterfaceInfos = JsonSerializer.DeserializeObjectArray(networkInterfaceInfosJson, FromJson);
+			if (networkInterfaceInfos == null) {
 				return null;
 			}
-			return info.ToArray();
+			return networkInterfaceInfos.ToArray();
 		}
 	}
 }

@@ -18,13 +18,13 @@ namespace VALMEBEX.LiveSwitch {
 		/// nonzero total and omits zero ones.
 		/// </summary>
 		internal TransportReport(TransportStats stats, TransportStats lastStats) {
-			var newStats = true;
+			var hasLastStats = true;
 			if (lastStats == null) {
-				newStats = false;
+				hasLastStats = false;
 			}
 			// Values are running totals, not differences: 1500 after 1000 reports 1500.
-			BytesReceived = Report.ProcessLong(stats.BytesReceived, newStats ? lastStats.BytesReceived : 0);
-			BytesSent = Report.ProcessLong(stats.BytesSent, newStats ? lastStats.BytesSent : 0);
+			BytesReceived = Report.ProcessLong(stats.BytesReceived, hasLastStats ? lastStats.BytesReceived : 0);
+			BytesSent = Report.ProcessLong(stats.BytesSent, hasLastStats ? lastStats.BytesSent : 0);
 		}
 
 		public static string ToJson(TransportReport transportReport) {

@@ -133,24 +133,24 @@ namespace VALMEBEX.LiveSwitch.Opus
             return buffer;
         }
 
-        private AudioBuffer DecodeFec(AudioBuffer encodedFrame) {
-            var buffer = Decode(encodedFrame, true);
+        private AudioBuffer DecodeFec(AudioBuffer encodedBuffer) {
+            var buffer = Decode(encodedBuffer, true);
             if (buffer != null) {
                 buffer.RecoveredByFec = true;
             }
             return buffer;
         }
 
-        private AudioBuffer DecodeNormal(AudioBuffer encodedFrame) {
-            return Decode(encodedFrame, false);
+        private AudioBuffer DecodeNormal(AudioBuffer encodedBuffer) {
+            return Decode(encodedBuffer, false);
         }
 
         /// <summary>
         /// This must not run before the native decoder exists. The public path only reaches it
         /// after _Decoder has been created. Null here means the native decoder produced no output.
         /// </summary>
-        private AudioBuffer Decode(AudioBuffer encodedFrame, bool fec) {
-            var buffer = _Decoder.Decode(encodedFrame, OutputFormat, fec);
+        private AudioBuffer Decode(AudioBuffer encodedBuffer, bool fec) {
+            var buffer = _Decoder.Decode(encodedBuffer, OutputFormat, fec);
             if (buffer != null) {
                 buffer.DataBuffer.LittleEndian = OutputFormat.LittleEndian;
                 return buffer;
@@ -164,31 +164,31 @@ namespace VALMEBEX.LiveSwitch.Opus
         /// <param name="frame">Frame to be processed.</param>
         /// <param name="inputBuffer">Buffer to be processed.</param>
         protected override void DoProcessFrame(AudioFrame frame, AudioBuffer inputBuffer) {
-            var decodedFrames = Decode(frame, inputBuffer, OutputFormat);
-            if (decodedFrames != null) {
-                foreach (var decodedFrame in decodedFrames) {
-                    if (decodedFrame != null) {
+            var decodedBuffers = Decode(frame, inputBuffer, OutputFormat);
+            if (decodedBuffers != null) {
+                foreach (var decodedBuffer in decodedBuffers) {
+                    if (decodedBuffer != null) {
                         AudioFrame targetFrame;
                         // When there is exactly one buffer, the incoming frame is reused. When
                         // there are several, each buffer gets its own clone, so that durations and
                         // buffers do not pile up on one frame. A null entry still counts toward
                         // Count.
-                        if (decodedFrames.Count == 1) {
+                        if (decodedBuffers.Count == 1) {
                             targetFrame = frame;
                         }
                         else {
                             targetFrame = frame.Clone();
                         }
-                        targetFrame.Duration = SoundUtility.CalculateDuration(decodedFrame.DataBuffer.Length, OutputConfig);
-                        targetFrame.AddBuffer(decodedFrame);
+                        targetFrame.Duration = SoundUtility.CalculateDuration(decodedBuffer.DataBuffer.Length, OutputConfig);
+                        targetFrame.AddBuffer(decodedBuffer);
                         RaiseFrame(targetFrame);
                     }
                 }
                 // Buffers are freed only after every frame has been raised, so anything that
                 // handles a raised frame must copy the data if it needs to keep it.
-                foreach (var decodedFrame in decodedFrames) {
-                    if (decodedFrame != null) {
-                        decodedFrame.DataBuffer.Free();
+                foreach (var decodedBuffer in decodedBuffers) {
+                    if (decodedBuffer != null) {
+                        decodedBuffer.DataBuffer.Free();
                     }
                 }
             }
